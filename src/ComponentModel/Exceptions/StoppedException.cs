@@ -1,0 +1,46 @@
+using System;
+using System.Runtime.Serialization;
+
+namespace Agilent.TMFramework.ComponentModel.Exceptions
+{
+	/// <summary>
+	/// Thrown in the running code of a <see cref="TmExecutable"/> when a stop was requested; the
+	/// run then ends in the Stopped state. Also thrown by Abort when the executable had already
+	/// stopped.
+	/// </summary>
+	[Serializable]
+	public class StoppedException : ApplicationException
+	{
+		/// <summary>
+		/// Construct with the default message.
+		/// </summary>
+		public StoppedException()
+			: base("The execution was stopped.")
+		{
+		}
+
+		/// <summary>
+		/// Construct with a message.
+		/// </summary>
+		public StoppedException(string message)
+			: base(message)
+		{
+		}
+
+		/// <summary>
+		/// Construct with a message and the exception that caused this one.
+		/// </summary>
+		public StoppedException(string message, Exception innerException)
+			: base(message, innerException)
+		{
+		}
+
+		/// <summary>
+		/// Construct from serialized data.
+		/// </summary>
+		protected StoppedException(SerializationInfo info, StreamingContext context)
+			: base(info, context)
+		{
+		}
+	}
+}
