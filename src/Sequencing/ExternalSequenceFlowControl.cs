@@ -13,7 +13,6 @@ using Agilent.TMFramework.InstrumentIO.Configuration;
 using Agilent.TMFramework.ResultsManagement;
 
 using Agilent.TMFramework.Sequencing.Design;
-using Agilent.TMFramework.ComponentModel.Services.Data;
 using System.IO;
 using System.Reflection;
 using System.Runtime.Remoting;

@@ -53,7 +53,7 @@ namespace Agilent.TMFramework.Sequencing
         protected override void TmExecutableStateChanged(object sender, TmExecutableStateChangeEventArgs e)
         {
 	        // Copy out property values after break.
-			if (e.State == ExecutableStates.Paused && this.MethodBinding != null)
+			if (e.State == TmExecutableState.Paused && this.MethodBinding != null)
 			{
 				// Values are also copied out on pause, so that they are current while execution is
 				// stopped at a break.

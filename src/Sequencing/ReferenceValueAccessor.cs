@@ -3,7 +3,6 @@ using System.Reflection;
 using System.ComponentModel;
 using Agilent.TMFramework.Sequencing.Design;
 using Agilent.TMFramework.Configuration;
-using Agilent.TMFramework.Configuration.Design;
 
 namespace Agilent.TMFramework.Sequencing
 {

@@ -6,6 +6,7 @@ using System.Windows.Forms;
 using Agilent.TMFramework.ComponentModel;
 using Agilent.TMFramework.ComponentModel.Utility;
 using Agilent.TMFramework.Configuration;
+using Agilent.TMFramework.ResultsManagement;
 using Agilent.TMFramework.Sequencing.Design;
 
 namespace Agilent.TMFramework.Sequencing
@@ -155,7 +156,7 @@ namespace Agilent.TMFramework.Sequencing
 				}
 				else
 				{
-					if (property.CurrentValue != null && property.CurrentValue.Kind != ElementValue.ValueKind.None) 
+					if (property.CurrentValue != null && property.CurrentValue.Kind != TextKind.NullValue) 
 						value = property.CurrentValue.GetValue();
 					
 					// Component values are added under the property's full name so they join this
@@ -311,7 +312,7 @@ namespace Agilent.TMFramework.Sequencing
 				flowControl = FlowControls[flowControlDefinition.Name] as FlowControl;
 				// Only default-use flow controls that are actually paused are resumed, which
 				// excludes the initializer; the pending step request goes to each and is cleared.
-				if (flowControlDefinition.Use == FlowControlUse.Default && flowControl.State == TmExecutableState.Paused) 
+				if (flowControlDefinition.Use == FlowControlUse.Standard && flowControl.State == TmExecutableState.Paused) 
 				{ 
 					flowControl.StepRequested = StepRequested;
 					StepRequested = StepKind.None;

@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel.Design;
 using System.Windows.Forms;
 
-using Agilent.TMFramework.ComponentModel.Design;
 using Agilent.TMFramework.ComponentModel;
 
 namespace Agilent.TMFramework.Sequencing.Design

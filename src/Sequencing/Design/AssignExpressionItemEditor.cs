@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 
-using Agilent.TMFramework.Definitions.Internal;
 
 namespace Agilent.TMFramework.Sequencing.Design
 {

@@ -715,7 +715,7 @@ namespace Agilent.TMFramework.Sequencing.Design
 				message += SR.GetString( "ReferenceInvalidValue", m_resultParm.Text, "Result" );
 				message += "\r\n";
 			}
-			if ( m_value1Parm.Kind == TextKind.Constant )
+			if ( m_value1Parm.Kind == TextKind.StringLiteral )
 			{
 				message += SR.GetString( "ValueInvalidForType", m_value1Parm.Text, m_value1Parm.Name, m_value1Parm.TypeId );
 				message += "\r\n";
@@ -728,7 +728,7 @@ namespace Agilent.TMFramework.Sequencing.Design
 			if ( m_operator2Parm.TypeId == typeof( BinaryExpressionOp ).FullName &&
 				(BinaryExpressionOp)m_operator2Parm.GetValue() != BinaryExpressionOp.NA )
 			{
-				if ( m_value2Parm.Kind == TextKind.Constant )
+				if ( m_value2Parm.Kind == TextKind.StringLiteral )
 				{
 					message += SR.GetString( "ValueInvalidForType", m_value2Parm.Text, m_value2Parm.Name, m_value2Parm.TypeId );
 					message += "\r\n";
@@ -737,7 +737,7 @@ namespace Agilent.TMFramework.Sequencing.Design
 			if ( m_operator2Parm.TypeId == typeof( CompareOp ).FullName &&
 				(CompareOp)m_operator2Parm.GetValue() != CompareOp.NA )
 			{
-				if ( m_value2Parm.Kind == TextKind.Constant )
+				if ( m_value2Parm.Kind == TextKind.StringLiteral )
 				{
 					message += SR.GetString( "ValueInvalidForType", m_value2Parm.Text, m_value2Parm.Name, m_value2Parm.TypeId );
 					message += "\r\n";

@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Forms;
 using Agilent.TMFramework.ComponentModel;
-using Agilent.TMFramework.ComponentModel.Design;
 
 namespace Agilent.TMFramework.Sequencing.Design {
 	/// <summary>

@@ -4,11 +4,7 @@ using System.ComponentModel;
 using System.Windows.Forms;
 using System.Resources;
 using Agilent.TMFramework.Sequencing;
-using Agilent.TMFramework.Sequencing.Runtime;
 using Agilent.TMFramework.Sequencing.Design;
-using Agilent.TMFramework.Sequencing.Definition;
-using Agilent.TMFramework.Sequencing.Definition.Builder;
-using Agilent.TMFramework.Sequencing.Host;
 
 namespace Agilent.TMFramework.Sequencing.Design
 {
@@ -283,7 +279,7 @@ namespace Agilent.TMFramework.Sequencing.Design
 			this.DirectIOComboBox.Size = ((System.Drawing.Size)(resources.GetObject("DirectIOComboBox.Size")));
 			this.DirectIOComboBox.TabIndex = ((int)(resources.GetObject("DirectIOComboBox.TabIndex")));
 			this.DirectIOComboBox.Visible = ((bool)(resources.GetObject("DirectIOComboBox.Visible")));
-			this.DirectIOComboBox.DefinitionChanged += new Agilent.TMFramework.Sequencing.DefinitionChangeEventHandler(this.DirectIOComboBox_DefinitionChanged);
+			this.DirectIOComboBox.DefinitionChanged += new Agilent.TMFramework.Sequencing.Design.DefinitionChangeEventHandler(this.DirectIOComboBox_DefinitionChanged);
 			// 
 			// ResponseComboBox
 			// 

@@ -23,7 +23,7 @@ public class ElementValueCombo : System.Windows.Forms.UserControl
 	private string m_elementTypeId = string.Empty;
 	private ElementValue m_elementValue;
 	private bool m_allowTypeChanges = false;
-	private TypingTextBox.TypingState m_typingState = TypingTextBox.TypingState.Opened;
+	private TypingTextBox.TypingState m_typingState = TypingTextBox.TypingState.Text;
 	private SequenceHost m_host;
 	private System.Windows.Forms.ImageList m_typeImageList;
 	private TypingTextBox ValueTextBox;
@@ -448,7 +448,7 @@ public class ElementValueCombo : System.Windows.Forms.UserControl
 
 	private void DropButton_Click(object sender, System.EventArgs e)
 	{
-		if (m_typingState == TypingTextBox.TypingState.Opened)
+		if (m_typingState == TypingTextBox.TypingState.Text)
 		{
 			// If we're open and writing, set the drop down to open, select all, and give the
 			// text focus...

@@ -3,14 +3,12 @@ using System.Xml.Serialization;
 using System.Security.Policy;
 using Agilent.TMFramework.ComponentModel;
 using Agilent.TMFramework.ComponentModel.Utility;
-using Agilent.TMFramework.ComponentModel.FrontPanel.Design;
 using System.ComponentModel.Design;
 using System.Windows.Forms;
 using System.Runtime.Serialization; 
 using System.Text;
 using System.Drawing.Drawing2D;
 using System.IO;
-using Agilent.TMFramework.ComponentModel.Services.Data;
 using Agilent.TMFramework.Sequencing;
 
 namespace Agilent.TMFramework.Sequencing.Design

@@ -4,7 +4,6 @@ using System.Windows.Forms;
 using System.ComponentModel;
 using System.IO;
 using System.Runtime.Serialization.Formatters;
-using Agilent.TMFramework.ComponentModel.Services.Data;
 using Agilent.TMFramework.ComponentModel;
 using Agilent.TMFramework.Sequencing;
 

@@ -433,7 +433,7 @@ namespace Agilent.TMFramework.Sequencing.Design
 				if (valuei != null && valuei.TypeId == typei.TypeId)
 				{
 					// A null or None value is copied as an explicit null rather than as text.
-					if (valuei.GetValue() == null || valuei.Kind == ValueKind.None)
+					if (valuei.GetValue() == null || valuei.Kind == TextKind.NullValue)
 					{
 						typei.SetValue(null);
 					}
@@ -476,7 +476,7 @@ namespace Agilent.TMFramework.Sequencing.Design
 			namedValue.Direction = ReferenceDirection.InOut;
 			namedValue.Name = oldOverride.Name;
 			namedValue.TypeId = oldOverride.TypeId;
-			if (oldOverride.GetValue() == null || oldOverride.Kind == ValueKind.None)
+			if (oldOverride.GetValue() == null || oldOverride.Kind == TextKind.NullValue)
 			{
 				namedValue.SetValue(null);
 			}
@@ -515,7 +515,7 @@ namespace Agilent.TMFramework.Sequencing.Design
 				namedValue.Name = sequenceProperty.Name.Substring(sequenceProperty.Name.LastIndexOf('.')+1);
 			}
 			namedValue.TypeId = sequenceProperty.TypeId;
-			if (sequenceProperty.DefaultValue == null || sequenceProperty.DefaultValue.Kind == ValueKind.None)
+			if (sequenceProperty.DefaultValue == null || sequenceProperty.DefaultValue.Kind == TextKind.NullValue)
 			{
 				namedValue.SetValue(null);
 			}

@@ -36,7 +36,7 @@ namespace Agilent.TMFramework.Sequencing.Design
         {
             // Gives the base collection a name for each item; anything that is not a
             // SequenceItemDefinition gets an empty string.
-            if( item is Agilent.TMFramework.Sequencing.SequenceItemDefinition )
+            if( item is Agilent.TMFramework.Sequencing.Design.SequenceItemDefinition )
                 return ((SequenceItemDefinition)item).Name;
             return String.Empty;
         }

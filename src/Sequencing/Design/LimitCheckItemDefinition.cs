@@ -211,7 +211,7 @@ namespace Agilent.TMFramework.Sequencing.Design
 				Problem.Add(ref problems, problem);
 			}
 			// combination not found
-			else if (comparisonType.Kind == TextKind.None)
+			else if (comparisonType.Kind == TextKind.NullValue)
 			{
 				Problem problem = new Problem(new ProblemLocation("Properties", ProblemIdKind.Property), "Invalid comparison combination.", ProblemSeverity.Error);
 				problem.LocationHint = FullName + ".Properties";
@@ -245,7 +245,7 @@ namespace Agilent.TMFramework.Sequencing.Design
 				problem.LocationHint = FullName + ".Properties";
 				Problem.Add(ref problems, problem);
 			}
-			else if (lowerOrSingleLimit.Kind == TextKind.None)
+			else if (lowerOrSingleLimit.Kind == TextKind.NullValue)
 			{
 				Problem problem = new Problem(new ProblemLocation("Properties", ProblemIdKind.Property), SR.GetString("ValueInvalidForType", "<nothing>", "Minimum", lowerOrSingleLimit.TypeId), ProblemSeverity.Error);
 				problem.LocationHint = FullName + ".Properties";
@@ -267,7 +267,7 @@ namespace Agilent.TMFramework.Sequencing.Design
 					problem.LocationHint = FullName + ".Properties";
 					Problem.Add(ref problems, problem);
 				}
-				else if (upperLimit.Kind == TextKind.None)
+				else if (upperLimit.Kind == TextKind.NullValue)
 				{
 					Problem problem = new Problem(new ProblemLocation("Properties", ProblemIdKind.Property), SR.GetString("ValueInvalidForType", "<nothing>", "Maximum", upperLimit.TypeId), ProblemSeverity.Error);
 					problem.LocationHint = FullName + ".Properties";

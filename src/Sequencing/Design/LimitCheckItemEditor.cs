@@ -803,7 +803,7 @@ namespace Agilent.TMFramework.Sequencing.Design
 
 			// A missing, empty or None prefix all show as s_noPrefix.
 			SiPrefix reportPrefix = SiPrefix.None;
-			if ( m_reportPrefix != null && m_reportPrefix.Kind != TextKind.Empty )
+			if ( m_reportPrefix != null && m_reportPrefix.Kind != TextKind.NullValue )
 			{
 				reportPrefix = (SiPrefix)m_reportPrefix.GetValue();
 			}
@@ -820,7 +820,7 @@ namespace Agilent.TMFramework.Sequencing.Design
 			// Missing or empty ReportDigits shows as 0. The unboxing cast needs a boxed short,
 			// which is what the digits handlers store.
 			short reportDigits = 0;
-			if ( m_reportDigits != null && m_reportDigits.Kind != TextKind.Empty )
+			if ( m_reportDigits != null && m_reportDigits.Kind != TextKind.NullValue )
 			{
 				reportDigits = (short)m_reportDigits.GetValue();
 			}
@@ -1271,7 +1271,7 @@ namespace Agilent.TMFramework.Sequencing.Design
 				return false;
 			
 			// If Comparison property does not exist return false
-			if ( m_comparisonType.Kind == TextKind.Empty )
+			if ( m_comparisonType.Kind == TextKind.NullValue )
 				return false;
 
 			if( m_comparisonType.GetValue() is SingleSidedComparisonType )

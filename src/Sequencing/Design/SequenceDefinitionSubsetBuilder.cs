@@ -324,7 +324,7 @@ namespace Agilent.TMFramework.Sequencing.Design
 					elementMatch = true;
 
 					// local flow controls only have their sequence items removed.
-					if (rootFlowControl.Use == FlowControlUse.Local)
+					if (rootFlowControl.Use == FlowControlUse.Standard)
 						elementMatch = false; 
 					else if (rootFlowControl.Use == FlowControlUse.Inline) // and for inline...only remove the item
 					{
@@ -469,7 +469,7 @@ namespace Agilent.TMFramework.Sequencing.Design
 				FlowControlDefinition existing = m_root.Builder.FlowControl.Find(flowcontrol.Name);
 				// Local flow controls are merged item by item into the existing declaration; every
 				// other use is added as a renamed copy.
-				if (flowcontrol.Use == FlowControlUse.Local)
+				if (flowcontrol.Use == FlowControlUse.Standard)
 				{
 					// if it already exists, we're good...
 					existing = m_root.Builder.FlowControl.Find(flowcontrol.Name);
@@ -619,7 +619,7 @@ namespace Agilent.TMFramework.Sequencing.Design
 				foreach(FlowControlDefinition rootFlowControl in sourceDefinition.FlowControls)
 				{
 					// If the flow control being copied is locally known...
-					if (rootFlowControl.Use == FlowControlUse.Local)
+					if (rootFlowControl.Use == FlowControlUse.Standard)
 					{
 						FlowControlDefinition localFC = m_root.Builder.FlowControl.Find(rootFlowControl.Name);
 						// Only local flow controls that already exist in the root can clash; a
@@ -711,7 +711,7 @@ namespace Agilent.TMFramework.Sequencing.Design
 					{
 						foreach(FlowControlDefinition subsetFlowControl in sourceDefinition.FlowControls)
 						{
-							if (subsetFlowControl.Use != FlowControlUse.Local)
+							if (subsetFlowControl.Use != FlowControlUse.Standard)
 							{
 								newName = this.MapFullName(subsetFlowControl);
 								newName = m_root.Builder.FindUniqueName(m_root.FlowControls, newName);

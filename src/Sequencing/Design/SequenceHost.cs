@@ -22,9 +22,7 @@ using Agilent.TMFramework;
 using Agilent.TMFramework.Configuration;
 using Agilent.TMFramework.ComponentModel;
 using Agilent.TMFramework.ComponentModel.Utility;
-using Agilent.TMFramework.ComponentModel.Services.Data;
 using Agilent.TMFramework.ComponentModel.LimitCheckers;
-using Agilent.TMFramework.Sequencing.Serialization;
 using Agilent.TMFramework.ResultsManagement;
 using Agilent.TMFramework.InstrumentIO;
 using Agilent.TMFramework.InstrumentIO.Configuration;
@@ -858,8 +856,8 @@ namespace Agilent.TMFramework.Sequencing.Design
                 if (RuntimeThreadExceptionDetected != null)  
                 {
                     RuntimeThreadExceptionDetected(this, 
-                        new RuntimeThreadExceptionEventArgs(exception, 
-                        Thread.CurrentThread.Name));
+                        new RuntimeThreadExceptionEventArgs(null, exception, 
+                        false));
                 }
                 else 
                 {

@@ -453,7 +453,7 @@ namespace Agilent.TMFramework.Sequencing.Design
 					if (oldP != null && oldP.TypeId == p.TypeId)
 					{
 						// Copy old value
-						if (oldP.GetValue() == null || oldP.Kind == ArgumentHandlingKind.Auto)
+						if (oldP.GetValue() == null || oldP.Kind == TextKind.NullValue)
 							p.SetValue(null);
 						else
 							p.Text = oldP.Text;

@@ -379,18 +379,6 @@ namespace Agilent.TMFramework.Sequencing.Design
 
    #region Event args class
 
-   /// <summary>Sequence Loaded event arguments</summary>
-   public class SequenceLoadEventArgs : EventArgs
-   {
-      /// <summary>Required constructor.</summary>
-      public SequenceLoadEventArgs(string   fileName, bool Loaded) 
-         :
-         base()
-      {
-      }
-
-   }
-
    /// <summary>The Sequence Loaded event signature declaration.</summary>
    public delegate void SequenceLoadEventHandler(object sender, SequenceLoadEventArgs data);
 

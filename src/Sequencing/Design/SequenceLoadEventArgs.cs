@@ -9,6 +9,7 @@ namespace Agilent.TMFramework.Sequencing.Design
 	{
 		private bool m_loaded;
 		private string m_sequenceName = string.Empty;
+		/// <summary>Required constructor.</summary>
 		public SequenceLoadEventArgs(string sequenceName, bool loaded)
 		{
 			m_sequenceName = sequenceName;

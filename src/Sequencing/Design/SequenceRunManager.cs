@@ -253,7 +253,7 @@ namespace Agilent.TMFramework.Sequencing.Design
 		{
 			// A missing value, a null value or a value of kind None all clear the override to
 			// null; otherwise the value is carried as text.
-			if (newValue == null || newValue.GetValue() == null || newValue.Kind == ElementValue.ValueKind.None)
+			if (newValue == null || newValue.GetValue() == null || newValue.Kind == TextKind.NullValue)
 				overrideProperty.SetValue(null);
 			else
 				overrideProperty.Text = newValue.Text;

@@ -533,7 +533,7 @@ namespace Agilent.TMFramework.Sequencing.Design
 									if (localName.Length > 0)
 									{
 										localName = localName.Substring(0, localName.Length-1);
-										int index = this.m_alternatesDialog.FindString(localName);
+										int index = this.m_alternatesDialog.FindString(localName, -1);
 										
 										if (index >= 0)
 										{
@@ -552,7 +552,7 @@ namespace Agilent.TMFramework.Sequencing.Design
 								// The list is searched with the name as it will read once this key
 								// is applied, because the character is not yet in Text.
 								string localName = LocalName(this.SelectionStart, e.KeyChar);
-								int index = this.m_alternatesDialog.FindString(localName);
+								int index = this.m_alternatesDialog.FindString(localName, -1);
 
 								if (index >= 0)
 								{

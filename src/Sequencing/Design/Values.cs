@@ -896,7 +896,7 @@ namespace Agilent.TMFramework.Sequencing.Design
 
 			// Direction None is the default and is not written. When reading, a missing attribute
 			// keeps the current direction.
-			if(m_direction != ReferenceDirection.None) // none is default, no need to serialize
+			if(m_direction != ReferenceDirection.In) // none is default, no need to serialize
 				serializer.AddValue(s_directionName, m_direction, true);
 
 			base.SerializeData(serializer);

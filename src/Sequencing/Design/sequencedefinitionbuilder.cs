@@ -7,9 +7,7 @@ using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Soap;
 using System.Text;
 using System.Windows.Forms;
-using Agilent.TMFramework.Common;
 using Agilent.TMFramework.Sequencing;
-using Agilent.TMFramework.Utilities;
 
 #endregion Using Directives
 
