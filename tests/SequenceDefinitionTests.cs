@@ -1,0 +1,85 @@
+using System;
+using System.IO;
+using System.Runtime.Serialization;
+using System.Threading;
+using Agilent.TMFramework.ComponentModel;
+using Agilent.TMFramework.Sequencing;
+using Agilent.TMFramework.Sequencing.Design;
+using Xunit;
+
+namespace Sequencing.Tests
+{
+	public class SequenceDefinitionTests
+	{
+		/// <summary>A new definition with an Int32 variable X (default 1) and the step "X = X + 41" in Main.</summary>
+		internal static SequenceHost CreateHostWithAssignment()
+		{
+			SequenceHost host = new SequenceHost();
+			Assert.True(host.CreateDefinition("Test", "tests", "an assignment", new string[0], ""));
+			SequenceDefinition definition = host.Definition;
+			definition.Builder.Property.Add("X", typeof(int).FullName, 1, Access.Public);
+			SequenceItemDefinition item = definition.Builder.SequenceItem.CreateDerivedSequenceItem(
+				typeof(AssignExpressionItemDefinition), "Assign1", string.Empty, null,
+				definition.Builder.SequenceItem.BuildDefaultOverrides(typeof(AssignExpressionItemRuntime).FullName));
+			((NamedValue)item.Properties.Find("Result")).Text = "@X";
+			((NamedValue)item.Properties.Find("Expression")).Text = "X + 41";
+			definition.Builder.SequenceItem.AddSequenceItem("Main", "Items", item);
+			return host;
+		}
+
+		/// <summary>Writes the definition as SaveDefinition does behind its licence check.</summary>
+		internal static string WriteDefinition(SequenceDefinition definition)
+		{
+			string fileName = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".xml");
+			using (FileStream stream = new FileStream(fileName, FileMode.Create))
+			{
+				SequenceSerializer serializer = new SequenceSerializer(stream);
+				TmComponentDefinition component = new TmComponentDefinition();
+				component.Item = definition;
+				component.GetObjectData(serializer, new StreamingContext(StreamingContextStates.All));
+				serializer.Flush();
+				serializer.Close();
+			}
+			return fileName;
+		}
+
+		[Fact]
+		public void NewDefinitionWithAVariableAndAnAssignmentValidatesClean()
+		{
+			SequenceHost host = CreateHostWithAssignment();
+			ProblemList problems = null;
+			Assert.True(host.ValidateDefinition(ref problems), problems == null ? "" : problems.ToString());
+		}
+
+		[Fact]
+		public void SavedDefinitionReadsBackWithItsVariablesAndSteps()
+		{
+			SequenceHost host = CreateHostWithAssignment();
+			Assert.False(host.SaveDefinition(Path.Combine(Path.GetTempPath(), "refused.xml")));
+			string fileName = WriteDefinition(host.Definition);
+
+			SequenceHost loaded = new SequenceHost();
+			Assert.True(loaded.LoadDefinition(fileName));
+			Assert.NotNull(loaded.Definition.Builder.Property.Find("X"));
+			SequenceItemDefinition item = loaded.Definition.Builder.SequenceItem.Find("Main", "Items", "Assign1");
+			Assert.IsType<AssignExpressionItemDefinition>(item);
+			Assert.Equal("X + 41", ((NamedValue)item.Properties.Find("Expression")).Text);
+		}
+
+		[Fact]
+		public void RuntimeRunsTheAssignmentToCompleted()
+		{
+			SequenceHost host = CreateHostWithAssignment();
+			ManualResetEvent ended = new ManualResetEvent(false);
+			host.SequenceRuntimeStateChanged += (sender, e) =>
+			{
+				if (sender is SequenceRuntime && (e.State == TmExecutableState.Completed || e.State == TmExecutableState.Terminated || e.State == TmExecutableState.Stopped))
+					ended.Set();
+			};
+			host.RunSequenceRuntime(null);
+			Assert.True(ended.WaitOne(10000));
+			Assert.Equal(TmExecutableState.Completed, host.SequenceRuntimeState);
+			Assert.Equal(42, host.Definition.Builder.Property.Find("X").CurrentValue.GetValue());
+		}
+	}
+}
