@@ -7,6 +7,8 @@ using Agilent.TMFramework.Sequencing;
 using Agilent.TMFramework.Sequencing.Design;
 using Xunit;
 
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Sequencing.Tests
 {
 	public class SequenceDefinitionTests
