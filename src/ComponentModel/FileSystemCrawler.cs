@@ -12,7 +12,8 @@ namespace Agilent.TMFramework.ComponentModel
 		/// Called for each file found.
 		/// </summary>
 		/// <param name="file">The file found.</param>
-		/// <returns>True to go on with the crawl, false to end it.</returns>
+		/// <returns>True when the file was taken, false when it was skipped; the crawl goes on
+		/// either way.</returns>
 		public delegate bool CrawlerCallBack(FileInfo file);
 
 		/// <summary>
@@ -24,8 +25,7 @@ namespace Agilent.TMFramework.ComponentModel
 
 		/// <summary>
 		/// Crawls the directories in order, each with all its subdirectories (the files of a
-		/// directory before its subdirectories). Directories that do not exist are skipped. The
-		/// crawl ends as soon as the callback returns false.
+		/// directory before its subdirectories). Directories that do not exist are skipped.
 		/// </summary>
 		/// <param name="directories">The directories to crawl.</param>
 		/// <param name="extensions">The extensions wanted, with or without the dot ("dll"); case
@@ -45,29 +45,20 @@ namespace Agilent.TMFramework.ComponentModel
 				if (!directoryInfo.Exists)
 					continue;
 
-				if (!CrawlDirectory(directoryInfo, extensions, callBack))
-					return;
+				CrawlDirectory(directoryInfo, extensions, callBack);
 			}
 		}
 
-		/// <summary>
-		/// Returns false when the callback ended the crawl.
-		/// </summary>
-		private bool CrawlDirectory(DirectoryInfo directory, string[] extensions, CrawlerCallBack callBack)
+		private void CrawlDirectory(DirectoryInfo directory, string[] extensions, CrawlerCallBack callBack)
 		{
 			foreach (FileInfo file in directory.GetFiles())
 			{
-				if (IsWanted(file, extensions) && !callBack(file))
-					return false;
+				if (IsWanted(file, extensions))
+					callBack(file);
 			}
 
 			foreach (DirectoryInfo subdirectory in directory.GetDirectories())
-			{
-				if (!CrawlDirectory(subdirectory, extensions, callBack))
-					return false;
-			}
-
-			return true;
+				CrawlDirectory(subdirectory, extensions, callBack);
 		}
 
 		private static bool IsWanted(FileInfo file, string[] extensions)

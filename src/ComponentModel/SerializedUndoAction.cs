@@ -36,9 +36,19 @@ namespace Agilent.TMFramework.ComponentModel
 			}
 
 			// The object is always written and read back under the name it had here, so the
-			// snapshot's root element matches when it is read.
+			// snapshot's root element matches when it is read. A state that cannot be written
+			// (such as a runtime's App object, or a new value that has no type yet) invalidates
+			// the action, which then is not kept.
 			m_serializedName = m_dataObject.SerializedName;
-			m_serializedState = Save();
+			try
+			{
+				m_serializedState = Save();
+			}
+			catch (Exception)
+			{
+				Invalidate();
+				return;
+			}
 
 			if (m_dataObject is NamedDefinition)
 			{
@@ -142,6 +152,13 @@ namespace Agilent.TMFramework.ComponentModel
 					definition.AllowUndo = undoAllowed;
 					definition.AllowReferenceValidation = referenceValidating;
 				}
+			}
+
+			// Reading raises no change signals, so listeners never see a half-read state; they
+			// hear of the restored state once it is complete.
+			if (definition != null)
+			{
+				definition.OnChildChanged(definition, new DefinitionChangeEventArgs(definition, ChangeCode.ChildChange));
 			}
 		}
 

@@ -106,6 +106,15 @@ namespace Agilent.TMFramework.Sequencing
 			get { return m_sequences; }
 		}
 
+		/// <summary>
+		/// The names of the item lists of a flow control that holds no lists of its own (an
+		/// external sequence runs the items of its file): none.
+		/// </summary>
+		public static string[] FlowControlItemListNames
+		{
+			get { return new string[0]; }
+		}
+
 		#endregion
 
 		#region Public methods

@@ -329,7 +329,7 @@ namespace Agilent.TMFramework.Sequencing.Design
 
 		protected void RaiseDefinitionChangeEvent(ChangeCode change, Definition child)
 		{
-			if (m_definitionChanged != null)
+			if (m_definitionChanged != null && !m_deserializing)
 				m_definitionChanged(this, new DefinitionChangeEventArgs(child, change));
 		}
 

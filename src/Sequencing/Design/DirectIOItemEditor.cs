@@ -489,11 +489,10 @@ namespace Agilent.TMFramework.Sequencing.Design
 
 		private void DirectIOItemEditor_Load(object sender, System.EventArgs e)
 		{
-			// When no definition was selected before loading, a default one is created at index 0
-			// through the base implementation.
+			// When no definition was selected before loading, a default one is created at index 0.
 			if ( m_directIOItemDefinition == null )
 			{
-				base.CreateNewSelectedObject( SequenceHost.FindSequenceContentKindByRuntimeId( typeof( DirectIORuntime ).FullName ), 0 );
+				CreateNewSelectedObject( SequenceHost.FindSequenceContentKindByRuntimeId( typeof( DirectIORuntime ).FullName ), 0 );
 			}
 		}
 

@@ -26,7 +26,7 @@ namespace Agilent.TMFramework.Sequencing.Design
 		/// Set through Name, which stores trimmed text and never null, though DeserializeAttributes
 		/// assigns it directly.
 		/// </summary>
-		private string m_name;
+		private string m_name = string.Empty;
 		private string m_typeId;
 
 		public NamedDefinition()

@@ -110,6 +110,7 @@ namespace Agilent.TMFramework.Sequencing.Design
 			// actions.
 			printDefinition.Name = propertyName;
 			printDefinition.TypeId = typeId;
+			printDefinition.Access = access;
 			printDefinition.DefaultValue = new ElementValue();
 			printDefinition.DefaultValue.TypeId = typeId;
 			printDefinition.DefaultValue.Parent = printDefinition;
@@ -117,9 +118,8 @@ namespace Agilent.TMFramework.Sequencing.Design
 			// The current value starts as a copy of the default, so both hold the same type and
 			// value until SetValue is called.
 			printDefinition.DefaultValue.CopyTo(printDefinition.CurrentValue);
+			printDefinition.CurrentValue.AllowUndo = false;
 			printDefinition.CurrentValue.Parent = printDefinition;
-			// Needs a non-null root, unlike the other methods; a null root throws here.
-			printDefinition.UndoActionManager = m_root.UndoActionManager;
 
 			// Set the Undos back for the property definition
 			// Adding the property definition to a sequence sets this automatically anyways,

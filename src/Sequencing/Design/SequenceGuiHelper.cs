@@ -273,6 +273,7 @@ namespace Agilent.TMFramework.Sequencing.Design
                     case TmExecutableState.Initializing:
                     case TmExecutableState.Running:
                     case TmExecutableState.Idle:
+                    case TmExecutableState.Pausing:
                     case TmExecutableState.Paused:
                     case TmExecutableState.Stopping:
                     case TmExecutableState.Starting:
@@ -455,7 +456,7 @@ namespace Agilent.TMFramework.Sequencing.Design
             // host object is not a group.
             return (kind.DefinitionTypeId == typeof(FlowControlItemDefinition).FullName &&
                 kind.EditorTypeId == typeof(FlowControlItemEditor).FullName &&
-                kind.RuntimeTypeId == typeof(SequenceItemRuntime).FullName &&
+                kind.RuntimeTypeId == typeof(FlowControlItemRuntime).FullName &&
                 kind.HostObjectTypeId == typeof(SerialFlowControl).FullName);
         }
 

@@ -810,7 +810,6 @@ namespace Agilent.TMFramework.Sequencing.Design
         public void RunSequenceRuntime(Control topLevelControl)
         {
             if (m_sequenceRuntime == null) RefreshSequenceRuntime();
-            Application.Environment.TopLevelControl = topLevelControl;
             m_topLevelControl = topLevelControl;
 
             // don't start a new sequence if the current one is not dead
@@ -823,6 +822,7 @@ namespace Agilent.TMFramework.Sequencing.Design
             
             if (m_sequenceRuntime != null) 
             {
+                Application.Environment.TopLevelControl = topLevelControl;
                 m_runtimeThread = new Thread(new ThreadStart(RunSequenceRuntimeThreaded));
                 m_runtimeThread.Name = SequenceRuntimeThreadName;
                 m_runtimeThread.IsBackground = true;
@@ -1117,7 +1117,7 @@ namespace Agilent.TMFramework.Sequencing.Design
         /// FileSystemElementEx.CrawlerCallBack Delegate - Called for each assembly located.
         /// </summary>
         /// <param name="file">The FileInfo describing the file located.</param>
-        /// <returns>True to continue with the crawl, false otherwise.</returns>
+        /// <returns>True when the assembly was loaded, false when it was skipped.</returns>
         private bool LoadUserAssembly(System.IO.FileInfo file)
         {
             if (ExcludeAssembly(file))

@@ -396,13 +396,15 @@ namespace Agilent.TMFramework.Sequencing.Design {
 					return string.Empty;
 				}
 
-				if( m_treeView.SelectedNode == null ) {
+				// The node kept by AfterSelect is read, because under Mono the tree loses its handle,
+				// and with it SelectedNode, when the modal dialog closes.
+				if( m_selectedNode == null ) {
 					return string.Empty;
 				}
 
 				// Only a type node yields a name. An assembly or namespace selection gives an
 				// empty string.
-				TypeTreeNode typeTreeNode = m_treeView.SelectedNode as TypeTreeNode;
+				TypeTreeNode typeTreeNode = m_selectedNode as TypeTreeNode;
 				if( typeTreeNode == null ) {
 					return string.Empty;
 				}
@@ -434,6 +436,7 @@ namespace Agilent.TMFramework.Sequencing.Design {
 
 
 		private void m_treeView_AfterSelect( object sender, TreeViewEventArgs e ) {
+			m_selectedNode = e.Node;
 			TypeDialogTreeNode typeDialogTreeNode = e.Node as TypeDialogTreeNode;
 			if( typeDialogTreeNode == null ) {
 				return;
@@ -493,6 +496,7 @@ namespace Agilent.TMFramework.Sequencing.Design {
 		//===============================================================================
 
 		private void ClearTreeNodes() {
+			m_selectedNode = null;
 			m_treeView.Nodes.Clear();
 		}
 
@@ -805,6 +809,7 @@ namespace Agilent.TMFramework.Sequencing.Design {
 
 		private SequenceHost m_sequenceHost;
 		private SequenceGuiHelper m_helper;
+		private TreeNode m_selectedNode;
 
 		private string[] HideTheseAssemblies = new string[] { };
 

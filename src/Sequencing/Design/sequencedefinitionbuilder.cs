@@ -737,7 +737,7 @@ namespace Agilent.TMFramework.Sequencing.Design
 
             // Add required sequence properties.
             //
-            this.Property.Add(
+            definition.Builder.Property.Add(
                 "App",
                 typeof ( SequenceApplication ).FullName,
                 null,
