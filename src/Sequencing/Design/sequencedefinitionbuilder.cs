@@ -568,6 +568,7 @@ namespace Agilent.TMFramework.Sequencing.Design
                 //
                 NamedValueList arguments =
                     items.Builder.SequenceItem.GetArgumentList( currentItem );
+                if ( arguments != null )
                 foreach (NamedValue argument in arguments)
                 {
                     if ( argument.Kind == TextKind.Reference &&
