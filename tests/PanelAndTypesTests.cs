@@ -1,228 +1,272 @@
 using System;
+using System.CodeDom.Compiler;
+using System.Collections.Generic;
+using System.ComponentModel;
 using System.IO;
 using System.Reflection;
+using System.Runtime.Remoting;
 using System.Threading;
 using System.Windows.Forms;
 using Agilent.TMFramework.ComponentModel;
-using Agilent.TMFramework.Sequencing;
+using Agilent.TMFramework.ComponentModel.LimitCheckers;
+using Agilent.TMFramework.ResultsManagement;
 using Agilent.TMFramework.Sequencing.Design;
+using Microsoft.CSharp;
 using Xunit;
-using Xunit.Abstractions;
 
 namespace Sequencing.Tests
 {
-	public class PanelAndTypesTests
+	[Collection("Results")]
+	public class PanelAndTypesTests : IDisposable
 	{
-		private readonly ITestOutputHelper m_out;
-		public PanelAndTypesTests(ITestOutputHelper output) { m_out = output; }
+		private readonly List<string> m_folders = new List<string>();
 
-		[Fact]
-		public void ExploreRunManager()
+		/// <summary>Receives, in this domain, the events of a host in another domain.</summary>
+		public class DomainListener : MarshalByRefObject
 		{
-			SequenceHost host = SequenceDefinitionTests.CreateHostWithAssignment();
-			string root = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
-			Directory.CreateDirectory(Path.Combine(root, "sub"));
-			File.Move(SequenceDefinitionTests.WriteDefinition(host.Definition), Path.Combine(root, "sub", "seq.tsd"));
+			public readonly ManualResetEvent Completed = new ManualResetEvent(false);
+			public int Created;
+			public int Removing;
 
-			SequenceLoadControl control = new SequenceLoadControl();
-			control.SequenceRootPath = root;
-			control.SequenceRunManager.SequenceStateChange += (s, e) => m_out.WriteLine("state " + s + " " + e.PreviousState + "->" + e.State + " cur " + control.SequenceRunManager.CurrentItemName);
-			typeof(SequenceLoadControl).GetMethod("m_sequenceComboBox_DropDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(control, new object[] { null, EventArgs.Empty });
-			ComboBox combo = (ComboBox)typeof(SequenceLoadControl).GetField("m_sequenceComboBox", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(control);
-			foreach (object o in combo.Items) m_out.WriteLine("item " + o);
-			combo.SelectedIndex = 0;
-			TextBox status = (TextBox)typeof(SequenceLoadControl).GetField("m_statusTextBox", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(control);
-			m_out.WriteLine("status " + status.Text);
-			m_out.WriteLine("props " + (control.DisplayedProperties == null ? -1 : control.DisplayedProperties.Count));
-			foreach (NamedValue v in control.DisplayedProperties) m_out.WriteLine(" " + v.Name + " " + v.TypeId + " " + v.Text);
-			control.DisplayedProperties[0].Text = "10";
-			SequenceRunManager manager = control.SequenceRunManager;
-			bool done = false;
-			Thread t = new Thread(() => { for (int i = 0; i < 100 && !done; i++) { Thread.Sleep(100); if (i % 10 == 0) m_out.WriteLine("watch: state " + manager.State + " running " + manager.IsSequenceRunning + " cur " + manager.CurrentItemName); } });
-			t.Start();
-			for (int run = 0; run < 2; run++)
-			{
-				manager.Run();
-				m_out.WriteLine("run returned: state " + manager.State + " " + manager.Outcome + " cur " + manager.CurrentItemName);
-				foreach (NamedValue v in manager.SequenceProperties) m_out.WriteLine(" " + v.Name + " " + v.TypeId + " " + v.Text);
-			}
-			done = true;
-		}
-
-		[Fact]
-		public void ExploreRuntimeWrites()
-		{
-			SequenceHost host = SequenceDefinitionTests.CreateHostWithAssignment();
-			host.Definition.DefinitionChanged += (s, e) => m_out.WriteLine("changed on " + Thread.CurrentThread.Name + " " + e.ChangeCode + " " + e.DefinitionChanged + " state " + host.SequenceRuntimeState);
-			ManualResetEvent ended = new ManualResetEvent(false);
-			host.SequenceRuntimeStateChanged += (sender, e) => { m_out.WriteLine("state " + e.State + " host " + host.SequenceRuntimeState); if (e.State == TmExecutableState.Completed) ended.Set(); };
-			for (int run = 0; run < 2; run++)
-			{
-				ended.Reset();
-				host.RunSequenceRuntime(null);
-				Assert.True(ended.WaitOne(10000));
-				Thread.Sleep(200);
-				m_out.WriteLine("after: " + host.SequenceRuntimeState + " X=" + host.Definition.Builder.Property.Find("X").CurrentValue.GetValue());
-			}
-		}
-
-		[Fact]
-		public void ExploreStopInRun()
-		{
-			SequenceHost host = SequenceDefinitionTests.CreateHostWithAssignment();
-			host.Definition.Builder.SequenceItem.Find("Main", "Items", "Assign1").BreakEnabled = true;
-			string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".tsd");
-			File.Move(SequenceDefinitionTests.WriteDefinition(host.Definition), file);
-			SequenceRunManager manager = new SequenceRunManager();
-			Assert.True(manager.Load(file));
-			manager.SequenceStateChange += (s, e) => m_out.WriteLine("state " + e.PreviousState + "->" + e.State + " cur " + manager.CurrentItemName);
-			System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer();
-			int ticks = 0;
-			timer.Interval = 200;
-			timer.Tick += (s, e) => { ticks++; m_out.WriteLine("tick " + ticks + " state " + manager.State + " cur " + manager.CurrentItemName + " running " + manager.IsSequenceRunning); if (ticks == 5) { m_out.WriteLine("stop"); manager.Stop(); m_out.WriteLine("stopped: " + manager.State); } if (ticks == 30) { timer.Stop(); throw new Exception("spinning in " + manager.State); } };
-			timer.Start();
-			manager.Run();
-			timer.Stop();
-			m_out.WriteLine("run returned " + manager.State);
-		}
-
-		[Fact]
-		public void ExploreMissingType()
-		{
-			SequenceHost host = SequenceDefinitionTests.CreateHostWithAssignment();
-			host.Definition.Builder.Property.Add("Y", "System.Version", null, Access.Public);
-			string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".tsd");
-			File.WriteAllText(file, File.ReadAllText(SequenceDefinitionTests.WriteDefinition(host.Definition)).Replace("System.Version", "No.Such.Type"));
-			m_out.WriteLine(File.ReadAllText(file));
-			SequenceRunManager manager = new SequenceRunManager();
-			try { m_out.WriteLine("load " + manager.Load(file)); } catch (Exception ex) { m_out.WriteLine("load threw " + ex); }
-			foreach (NamedValue v in manager.SequenceProperties) m_out.WriteLine(" " + v.Name + " " + v.TypeId + " " + v.Text);
-			manager.SequenceStateChange += (s, e) => m_out.WriteLine("state " + e.PreviousState + "->" + e.State + " cur " + manager.CurrentItemName);
-			manager.BeginRun();
-			for (int i = 0; i < 20; i++) { Thread.Sleep(100); Application.DoEvents(); }
-			m_out.WriteLine("after 2s " + manager.State + " running " + manager.IsSequenceRunning);
-		}
-
-		public class StateWaiter : MarshalByRefObject
-		{
-			public readonly ManualResetEvent Ended = new ManualResetEvent(false);
 			public void StateChanged(object sender, TmExecutableStateChangeEventArgs e)
 			{
-				if (e.State == TmExecutableState.Completed || e.State == TmExecutableState.Terminated) Ended.Set();
+				if (e.State == TmExecutableState.Completed)
+					Completed.Set();
 			}
-			public int Created, Removing;
-			public void HostCreated(object sender, EventArgs e) { Created++; }
-			public void HostRemoving(object sender, EventArgs e) { Removing++; }
-		}
 
-		[Fact]
-		public void ExploreDomain()
-		{
-			SequenceGuiHelper helper = new SequenceGuiHelper();
-			helper.InSeparateDomain = true;
-			StateWaiter waiter = new StateWaiter();
-			helper.HostCreated += waiter.HostCreated;
-			helper.HostRemoving += waiter.HostRemoving;
-			CollectingListener listener = new CollectingListener("domain");
-			try
+			public void HostCreated(object sender, EventArgs e)
 			{
-				SequenceHost host = helper.Host;
-				m_out.WriteLine("proxy " + System.Runtime.Remoting.RemotingServices.IsTransparentProxy(host) + " created " + waiter.Created);
-				m_out.WriteLine("create " + host.CreateDefinition("D", "t", "desc", new string[0], ""));
-				host.Definition.Builder.Property.Add("X", typeof(double).FullName, 45.0, Access.Public);
-				SequenceDefinition definition = host.Definition;
-				SequenceItemDefinition item = definition.Builder.SequenceItem.CreateDerivedSequenceItem(
-					typeof(LimitCheckItemDefinition), "Check1", string.Empty, null,
-					definition.Builder.SequenceItem.BuildDefaultOverrides(typeof(Agilent.TMFramework.ComponentModel.LimitCheckers.TwoSidedLimitChecker).FullName));
-				((NamedValue)item.Properties.Find("MeasuredValue")).Text = "@X";
-				((NamedValue)item.Properties.Find("CompareTypeId")).Text = typeof(double).FullName;
-				foreach (string limit in new string[] { "LowerLimit", "UpperLimit" })
-				{
-					NamedValue value = (NamedValue)item.Properties.Find(limit);
-					value.TypeId = typeof(double).FullName;
-					value.SetValue(limit == "LowerLimit" ? 40.0 : 50.0);
-				}
-				definition.Builder.SequenceItem.AddSequenceItem("Main", "Items", item);
-				helper.UpdateSequenceNodes();
-				m_out.WriteLine("nodes " + helper.GetSequenceNodes().Count);
-				host.AddResultsListener(listener);
-				host.SequenceRuntimeStateChanged += waiter.StateChanged;
-				host.RunSequenceRuntime(null);
-				m_out.WriteLine("ran " + waiter.Ended.WaitOne(10000) + " " + host.SequenceRuntimeState + " " + host.SequenceRuntimeOutcome);
-				lock (listener.Received) foreach (var r in listener.Received) m_out.WriteLine("R " + r.Path + " " + r.Name + " " + r.Value + " " + r.Status);
-				helper.RefreshUserDomain();
-				m_out.WriteLine("refreshed: created " + waiter.Created + " removing " + waiter.Removing + " same " + ReferenceEquals(host, helper.Host) + " def " + (helper.Host.Definition == null));
-				helper.UnloadUserDomain();
-				m_out.WriteLine("unloaded: removing " + waiter.Removing);
-				try { m_out.WriteLine(host.Definition == null ? "null" : "def"); } catch (Exception ex) { m_out.WriteLine("old host: " + ex.GetType().Name); }
+				Created++;
 			}
-			catch (Exception ex) { m_out.WriteLine("threw " + ex); throw; }
-		}
 
-		internal static string CompileLibrary(string directory, string name, string source)
-		{
-			Directory.CreateDirectory(directory);
-			System.CodeDom.Compiler.CompilerParameters parameters = new System.CodeDom.Compiler.CompilerParameters(new string[] { "System.dll" }, Path.Combine(directory, name + ".dll"));
-			System.CodeDom.Compiler.CompilerResults results = new Microsoft.CSharp.CSharpCodeProvider().CompileAssemblyFromSource(parameters, source);
-			foreach (System.CodeDom.Compiler.CompilerError error in results.Errors) Console.WriteLine(error);
-			Assert.False(results.Errors.HasErrors);
-			return parameters.OutputAssembly;
-		}
-
-		[Fact]
-		public void ExploreTypes()
-		{
-			string root = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
-			string lib = "UserLib" + Guid.NewGuid().ToString("N");
-			Directory.CreateDirectory(root);
-			File.WriteAllBytes(Path.Combine(root, "Broken.dll"), new byte[] { 1, 2, 3, 4 });
-			CompileLibrary(Path.Combine(root, "bin"), lib, "namespace " + lib + " { public class Meter : System.ComponentModel.Component { public double Read() { return 1.5; } } public interface IGauge {} public class Gauge : IGauge {} }");
-			SequenceHost host = new SequenceHost();
-			int before = host.GetTypeAlternatesCount();
-
-			host.LoadAssemblies(root);
-			m_out.WriteLine("alternates " + before + " -> " + host.GetTypeAlternatesCount());
-			for (int i = 0; i < host.GetTypeAlternatesCount(); i++) { TypeAlternate t = host.GetTypeAlternate(i); m_out.WriteLine(" " + t.Label + " " + t.ClassId + " " + t.InterfaceId); }
-			System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer();
-			timer.Interval = 200;
-			timer.Tick += (s, e) =>
+			public void HostRemoving(object sender, EventArgs e)
 			{
-				foreach (Form form in Application.OpenForms)
-				{
-					TypeDialog dialog = form as TypeDialog;
-					if (dialog == null) continue;
-					timer.Stop();
-					TreeView tree = (TreeView)typeof(TypeDialog).GetField("m_treeView", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(dialog);
-					foreach (TreeNode a in tree.Nodes) { m_out.WriteLine("A " + a.Text); foreach (TreeNode n in a.Nodes) { m_out.WriteLine("  N " + n.Text); foreach (TreeNode t in n.Nodes) { m_out.WriteLine("    T " + t.Text); if (t.Text == "Meter") tree.SelectedNode = t; } } }
-					m_out.WriteLine("chosen " + dialog.TypeFullName);
-					((Button)typeof(TypeDialog).GetField("m_okButton", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(dialog)).PerformClick();
-					return;
-				}
-			};
-			timer.Start();
-			TypeDialog d2 = new TypeDialog(); d2.SequenceHost = host;
-			timer.Start();
-			m_out.WriteLine("result " + d2.ShowDialog());
-			TreeView tree2 = (TreeView)typeof(TypeDialog).GetField("m_treeView", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(d2);
-			m_out.WriteLine("after close: " + d2.TypeFullName + " sel " + tree2.SelectedNode + " nodes " + tree2.Nodes.Count + " handle " + tree2.IsHandleCreated + " disposed " + d2.IsDisposed);
-			timer.Start();
-			int index = host.FindTypeViaDialog();
-			m_out.WriteLine("index " + index + " " + (index >= 0 ? host.GetTypeAlternate(index).ClassId : ""));
-			object meter = host.CreateInstance(lib + ".Meter", true);
-			m_out.WriteLine("instance " + meter + " site " + ((System.ComponentModel.IComponent)meter).Site + " " + ReferenceEquals(((System.ComponentModel.IComponent)meter).Site, host));
-			m_out.WriteLine("missing " + (host.CreateInstance("No.Such.Type", true) == null));
+				Removing++;
+			}
 		}
 
-		[Fact]
-		public void ScratchWriteSample()
+		private static object Field(object target, string name)
+		{
+			return target.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(target);
+		}
+
+		private static bool WaitFor(Func<bool> condition)
+		{
+			for (DateTime end = DateTime.Now.AddSeconds(10); DateTime.Now < end; Thread.Sleep(20))
+			{
+				Application.DoEvents();
+				if (condition())
+					return true;
+			}
+			return condition();
+		}
+
+		/// <summary>A new folder, deleted after the test, so that no library is left where other tests load from.</summary>
+		private string NewFolder()
+		{
+			string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(folder);
+			m_folders.Add(folder);
+			return folder;
+		}
+
+		public void Dispose()
+		{
+			foreach (string folder in m_folders)
+				Directory.Delete(folder, true);
+		}
+
+		/// <summary>Writes the sequence of CreateHostWithAssignment (public X = 1; X = X + 41) as a .tsd file.</summary>
+		private static string WriteSequence(string folder, string name, bool breakAtAssign)
 		{
 			SequenceHost host = SequenceDefinitionTests.CreateHostWithAssignment();
-			Directory.CreateDirectory("/tmp/panel/run/seqs/sub");
-			File.Copy(SequenceDefinitionTests.WriteDefinition(host.Definition), "/tmp/panel/run/seqs/assign.tsd", true);
-			host.Definition.Builder.SequenceItem.Find("Main", "Items", "Assign1").BreakEnabled = true;
-			File.Copy(SequenceDefinitionTests.WriteDefinition(host.Definition), "/tmp/panel/run/seqs/sub/paused.tsd", true);
-			File.WriteAllBytes("/tmp/panel/run/seqs/Broken.dll", new byte[] { 1, 2, 3, 4 });
-			CompileLibrary("/tmp/panel/run/seqs/sub", "MeterLib", "namespace MeterLib { public class Meter : System.ComponentModel.Component { public double Read() { return 1.5; } } }");
+			host.Definition.Builder.SequenceItem.Find("Main", "Items", "Assign1").BreakEnabled = breakAtAssign;
+			Directory.CreateDirectory(folder);
+			string fileName = Path.Combine(folder, name);
+			File.Copy(SequenceDefinitionTests.WriteDefinition(host.Definition), fileName);
+			return fileName;
+		}
+
+		/// <summary>Builds a user library holding a component Meter; returns the type's full name.</summary>
+		private static string CompileLibrary(string folder, string name)
+		{
+			Directory.CreateDirectory(folder);
+			CompilerParameters parameters = new CompilerParameters(new string[] { "System.dll" }, Path.Combine(folder, name + ".dll"));
+			CompilerResults results = new CSharpCodeProvider().CompileAssemblyFromSource(parameters,
+				"namespace " + name + " { public class Meter : System.ComponentModel.Component { } }");
+			Assert.False(results.Errors.HasErrors);
+			return name + ".Meter";
+		}
+
+		/// <summary>Opens the panel's sequence list as its drop-down does.</summary>
+		private static ComboBox DropDown(SequenceLoadControl control)
+		{
+			ComboBox combo = (ComboBox)Field(control, "m_sequenceComboBox");
+			typeof(SequenceLoadControl).GetMethod("m_sequenceComboBox_DropDown", BindingFlags.NonPublic | BindingFlags.Instance)
+				.Invoke(control, new object[] { combo, EventArgs.Empty });
+			return combo;
+		}
+
+		[Fact]
+		public void LoadAndRunPanelRunsTheChosenSequenceWithTheChangedValue()
+		{
+			string root = NewFolder();
+			WriteSequence(Path.Combine(root, "sub"), "assign.tsd", false);
+			using (SequenceLoadControl control = new SequenceLoadControl())
+			{
+				control.SequenceRootPath = root;
+				ComboBox combo = DropDown(control);
+				Assert.Equal("sub/assign.tsd", Assert.Single(combo.Items));
+				combo.SelectedIndex = 0;
+				Assert.Equal("an assignment", ((TextBox)Field(control, "m_statusTextBox")).Text);
+				// The public X is offered, the private App is not.
+				NamedValue x = (NamedValue)Assert.Single(control.DisplayedProperties);
+				Assert.Equal("X", x.Name);
+				x.Text = "10";
+
+				SequenceRunManager manager = control.SequenceRunManager;
+				List<TmExecutableState> states = new List<TmExecutableState>();
+				manager.SequenceStateChange += delegate(object sender, TmExecutableStateChangeEventArgs e) { lock (states) states.Add(e.State); };
+				manager.Run();
+				Assert.Equal(TmExecutableState.Completed, manager.State);
+				lock (states)
+					Assert.Contains(TmExecutableState.Running, states);
+				Assert.Equal("51", x.Text);
+			}
+		}
+
+		[Fact]
+		public void RunManagerNamesTheItemItIsPausedAtAndStops()
+		{
+			using (SequenceRunManager manager = new SequenceRunManager())
+			{
+				Assert.True(manager.Load(WriteSequence(NewFolder(), "paused.tsd", true)));
+				manager.BeginRun();
+				Assert.True(WaitFor(delegate { return manager.CurrentItemName == "/Test/Main/Assign1"; }));
+				Assert.Equal(TmExecutableState.Pausing, manager.State);
+				manager.Stop();
+				Assert.True(WaitFor(delegate { return manager.State == TmExecutableState.Stopped; }));
+			}
+		}
+
+		[Fact]
+		public void PanelListsNothingForAFolderWithoutSequencesAndTellsWhenAFileDoesNotLoad()
+		{
+			string root = NewFolder();
+			Directory.CreateDirectory(Path.Combine(root, "empty"));
+			File.WriteAllText(Path.Combine(root, "notes.txt"), "not a sequence");
+			using (SequenceLoadControl control = new SequenceLoadControl())
+			{
+				control.SequenceRootPath = root;
+				Assert.Empty(DropDown(control).Items);
+
+				File.WriteAllText(Path.Combine(root, "bad.tsd"), "not a sequence");
+				DropDown(control).SelectedIndex = 0;
+				Assert.StartsWith("Unable to load " + Path.Combine(root, "bad.tsd"), ((TextBox)Field(control, "m_statusTextBox")).Text);
+				Assert.Equal("", control.SequenceRunManager.SequenceName);
+			}
+		}
+
+		[Fact]
+		public void TypeDialogReturnsTheChosenUserTypeAndItIsCreatedSited()
+		{
+			string name = "Lib" + Guid.NewGuid().ToString("N");
+			string folder = NewFolder();
+			string meter = CompileLibrary(folder, name);
+			SequenceHost host = new SequenceHost();
+			host.LoadAssemblies(folder);
+
+			using (System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer())
+			{
+				timer.Interval = 50;
+				timer.Tick += delegate
+				{
+					foreach (Form form in Application.OpenForms)
+					{
+						TreeView tree = (form is TypeDialog) ? (TreeView)Field(form, "m_treeView") : null;
+						if (tree == null)
+							continue;
+						timer.Stop();
+						// assembly > namespace > Meter
+						foreach (TreeNode assembly in tree.Nodes)
+							if (assembly.Text == name)
+								tree.SelectedNode = assembly.Nodes[0].Nodes[0];
+						((Button)Field(form, "m_okButton")).PerformClick();
+						return;
+					}
+				};
+				timer.Start();
+				int index = host.FindTypeViaDialog();
+				Assert.Equal(meter, host.GetTypeAlternate(index).ClassId);
+			}
+
+			IComponent instance = (IComponent)host.CreateInstance(meter, true);
+			Assert.Same(host, instance.Site);
+		}
+
+		[Fact]
+		public void ADllThatDoesNotLoadIsSkippedAndAnUnknownTypeGivesNothing()
+		{
+			string folder = NewFolder();
+			File.WriteAllBytes(Path.Combine(folder, "Broken.dll"), new byte[] { 0x4d, 0x5a, 0, 0 });
+			// In a subfolder, so it is crawled after the broken one.
+			string meter = CompileLibrary(Path.Combine(folder, "bin"), "Lib" + Guid.NewGuid().ToString("N"));
+			SequenceHost host = new SequenceHost();
+			int count = host.GetTypeAlternatesCount();
+
+			host.LoadAssemblies(folder);
+			Assert.Equal(count + 1, host.GetTypeAlternatesCount());
+			Assert.NotNull(host.CreateInstance(meter, true));
+
+			host.AddTypeAlternate("No.Such.Type", null);
+			Assert.Equal(count + 1, host.GetTypeAlternatesCount());
+			Assert.Null(host.CreateInstance("No.Such.Type", true));
+		}
+
+		[Fact]
+		public void HostInItsOwnDomainRunsAndSendsBackStatesAndResultsUntilRebuiltAndDropped()
+		{
+			SequenceHost source = SequenceDefinitionTests.CreateHostWithAssignment();
+			SequenceDefinition definition = source.Definition;
+			SequenceItemDefinition check = definition.Builder.SequenceItem.CreateDerivedSequenceItem(
+				typeof(LimitCheckItemDefinition), "Check1", string.Empty, null,
+				definition.Builder.SequenceItem.BuildDefaultOverrides(typeof(TwoSidedLimitChecker).FullName));
+			((NamedValue)check.Properties.Find("MeasuredValue")).Text = "@X";
+			((NamedValue)check.Properties.Find("CompareTypeId")).Text = typeof(double).FullName;
+			foreach (string limit in new string[] { "LowerLimit", "UpperLimit" })
+			{
+				NamedValue value = (NamedValue)check.Properties.Find(limit);
+				value.TypeId = typeof(double).FullName;
+				value.SetValue(limit == "LowerLimit" ? 40.0 : 50.0);
+			}
+			definition.Builder.SequenceItem.AddSequenceItem("Main", "Items", check);
+			string fileName = SequenceDefinitionTests.WriteDefinition(definition);
+
+			SequenceGuiHelper helper = new SequenceGuiHelper();
+			helper.InSeparateDomain = true;
+			DomainListener listener = new DomainListener();
+			helper.HostCreated += listener.HostCreated;
+			helper.HostRemoving += listener.HostRemoving;
+			SequenceHost host = helper.Host;
+			Assert.True(RemotingServices.IsTransparentProxy(host));
+			Assert.True(host.LoadDefinition(fileName));
+
+			CollectingListener results = new CollectingListener("domain");
+			host.AddResultsListener(results);
+			host.SequenceRuntimeStateChanged += listener.StateChanged;
+			host.RunSequenceRuntime(null);
+			Assert.True(listener.Completed.WaitOne(10000));
+			Assert.Equal(42, host.Definition.Builder.Property.Find("X").CurrentValue.GetValue());
+			lock (results.Received)
+				Assert.Equal(ResultStatus.Pass, Assert.Single(results.Received).Status);
+
+			helper.RefreshUserDomain();
+			Assert.Equal(2, listener.Created);
+			Assert.Equal(1, listener.Removing);
+			Assert.Null(helper.Host.Definition);
+			helper.UnloadUserDomain();
+			Assert.Equal(2, listener.Removing);
+			Assert.Throws<AppDomainUnloadedException>(delegate { return host.Definition; });
 		}
 	}
 }

@@ -32,7 +32,8 @@ namespace Sequencing.Tests
 		/// <summary>Writes the definition as SaveDefinition does behind its licence check.</summary>
 		internal static string WriteDefinition(SequenceDefinition definition)
 		{
-			string fileName = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".xml");
+			// A folder of its own: loading a sequence also loads every DLL in its folder.
+			string fileName = Path.Combine(Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName, "Test.xml");
 			using (FileStream stream = new FileStream(fileName, FileMode.Create))
 			{
 				SequenceSerializer serializer = new SequenceSerializer(stream);
