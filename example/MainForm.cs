@@ -43,12 +43,14 @@ namespace Sequencing.Example
 		/// Construct the main form.
 		/// </summary>
 		/// <param name="fileName">A sequence file to open when the form loads; null for a new sequence.</param>
-		public MainForm(string fileName)
+		/// <param name="inSeparateDomain">Whether the host lives in an application domain of its own.</param>
+		public MainForm(string fileName, bool inSeparateDomain)
 		{
 			m_startFileName = fileName;
 			InitializeComponent();
 
 			m_helper = new SequenceGuiHelper();
+			m_helper.InSeparateDomain = inSeparateDomain;
 			m_helper.DefinitionLoaded += new EventHandler(Helper_DefinitionLoaded);
 			m_helper.DefinitionUnloading += new EventHandler(Helper_DefinitionUnloading);
 			m_helper.DefinitionChanged += new DefinitionChangeEventHandler(Helper_DefinitionChanged);
@@ -452,7 +454,7 @@ namespace Sequencing.Example
 		}
 
 		/// <summary>
-		/// One editor of each type, created through the host and joined to the helper.
+		/// One editor of each type, created in this (the user interface's) domain and joined to the helper.
 		/// </summary>
 		private Editor GetEditor(string editorTypeId)
 		{
@@ -461,7 +463,7 @@ namespace Sequencing.Example
 				return editor;
 			try
 			{
-				editor = m_helper.Host.CreateInstance(editorTypeId) as Editor;
+				editor = Activator.CreateInstance(typeof(Editor).Assembly.GetType(editorTypeId, true)) as Editor;
 			}
 			catch (Exception exception)
 			{

@@ -34,7 +34,7 @@ namespace Sequencing.Tests
 			SequenceHost host = SequenceDefinitionTests.CreateHostWithAssignment();
 			string fileName = SequenceDefinitionTests.WriteDefinition(host.Definition);
 
-			using (MainForm form = new MainForm(fileName))
+			using (MainForm form = new MainForm(fileName, false))
 			{
 				form.Show();
 				Application.DoEvents();
