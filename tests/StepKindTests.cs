@@ -1,474 +1,538 @@
 using System;
+using System.Reflection;
 using System.Text;
-using System.Linq;
 using System.Threading;
+using System.Windows.Forms;
 using Agilent.TMFramework.ComponentModel;
+using Agilent.TMFramework.Configuration;
+using Agilent.TMFramework.InstrumentIO;
+using Agilent.TMFramework.ResultsManagement;
 using Agilent.TMFramework.Sequencing;
 using Agilent.TMFramework.Sequencing.Design;
 using Xunit;
-using Xunit.Abstractions;
 
 namespace Sequencing.Tests
 {
+	/// <summary>
+	/// Each kind of step inserted as the example's Insert menu does it (the kind's editor creates
+	/// and inserts the item), edited through its editor's controls, validated and run; then the
+	/// rules the steps rest on.
+	/// </summary>
+	[Collection("Results")]
 	public class StepKindTests
 	{
-		ITestOutputHelper m_out;
-		public StepKindTests(ITestOutputHelper o) { m_out = o; }
+		#region Helpers
 
-		static SequenceGuiHelper NewHelper()
+		/// <summary>The editor of the last inserted item, as the example keeps it shown.</summary>
+		private Editor m_editor;
+		private Exception m_runError;
+
+		private static SequenceGuiHelper NewHelper(params object[] variables)
 		{
 			SequenceGuiHelper helper = new SequenceGuiHelper();
-			Assert.True(helper.Host.CreateDefinition("Steps", "tests", "", new string[0], ""));
+			Assert.True(helper.Host.CreateDefinition("Steps", "tests", string.Empty, new string[0], string.Empty));
+			for (int i = 0; i < variables.Length; i += 3)
+				helper.Host.Definition.Builder.Property.Add((string)variables[i], ((Type)variables[i + 1]).FullName, variables[i + 2], Access.Public);
 			helper.UpdateSequenceNodes();
 			return helper;
 		}
 
-		static int NodeId(SequenceGuiHelper helper, object item)
+		private static int NodeOf(SequenceGuiHelper helper, object item)
 		{
 			helper.UpdateSequenceNodes();
 			foreach (SequenceNode node in helper.GetSequenceNodes())
 				if (node.SeqItem == item)
 					return node.ID;
-			throw new ArgumentException("no node");
+			throw new ArgumentException("No node shows " + item);
 		}
 
-		static Editor s_editor;
-
-		static SequenceItemDefinition Insert(SequenceGuiHelper helper, string kindKey, object at)
+		/// <summary>The node (item list or routine) named so under the node of an item.</summary>
+		private static object Child(SequenceGuiHelper helper, object item, string name)
 		{
-			SequenceContentKind kind = null;
-			foreach (SequenceContentKind each in SequenceHost.SequenceContentKinds)
-				if (each.SectionName.EndsWith("/" + kindKey))
-					kind = each;
-			Editor editor = (Editor)helper.Host.CreateInstance(kind.EditorTypeId);
-			editor.Helper = helper;
-			s_editor = editor;
-			int index = NodeId(helper, at);
+			int parent = NodeOf(helper, item);
+			foreach (SequenceNode node in helper.GetSequenceNodes())
+				if (node.ParentID == parent && node.Name == name)
+					return node.SeqItem;
+			throw new ArgumentException("No node " + name);
+		}
+
+		private static FlowControlDefinition Main(SequenceGuiHelper helper)
+		{
+			return helper.Host.Definition.Builder.FlowControl.Find("Main");
+		}
+
+		private static SequenceContentKind Kind(string key)
+		{
+			foreach (SequenceContentKind kind in SequenceHost.SequenceContentKinds)
+				if (kind.SectionName.EndsWith("/" + key))
+					return kind;
+			throw new ArgumentException("No kind " + key);
+		}
+
+		/// <summary>Inserts at the node of an item, as the example's Insert menu does.</summary>
+		private object Insert(SequenceGuiHelper helper, string kindKey, object at)
+		{
+			SequenceContentKind kind = Kind(kindKey);
+			m_editor = (Editor)helper.Host.CreateInstance(kind.EditorTypeId);
+			m_editor.Helper = helper;
+			int index = NodeOf(helper, at);
 			helper.RegisterUndo("Insert " + kind.DisplayName);
-			object item = editor.CreateNewSelectedObject(kind, index);
-			editor.InsertSelectedObject(kind, index);
-			helper.UpdateSequenceNodes();
-			return item as SequenceItemDefinition;
+			object item = m_editor.CreateNewSelectedObject(kind, index);
+			m_editor.InsertSelectedObject(kind, index);
+			return item;
 		}
 
-		static void Enter(string name, object value)
+		/// <summary>Enters a value into a control of the editor shown, as a user does.</summary>
+		private void Enter(string controlName, object value)
 		{
-			System.Windows.Forms.Control control = s_editor.Controls.Find(name, true)[0];
+			Control control = m_editor.Controls.Find(controlName, true)[0];
 			if (control is ElementValueCombo)
 				control = control.Controls.Find("ValueTextBox", true)[0];
-			if (control is System.Windows.Forms.CheckBox)
-				((System.Windows.Forms.CheckBox)control).Checked = (bool)value;
-			else if (control is System.Windows.Forms.RadioButton)
-				((System.Windows.Forms.RadioButton)control).Checked = (bool)value;
-			else if (control is System.Windows.Forms.NumericUpDown)
-				((System.Windows.Forms.NumericUpDown)control).Value = Convert.ToDecimal(value);
-			else if (control is System.Windows.Forms.ComboBox && ((System.Windows.Forms.ComboBox)control).DropDownStyle == System.Windows.Forms.ComboBoxStyle.DropDownList)
+
+			if (control is CheckBox)
+				((CheckBox)control).Checked = (bool)value;
+			else if (control is RadioButton)
+				((RadioButton)control).Checked = (bool)value;
+			else if (control is NumericUpDown)
+				((NumericUpDown)control).Value = Convert.ToDecimal(value);
+			else if (control is ComboBox && ((ComboBox)control).DropDownStyle == ComboBoxStyle.DropDownList)
 			{
-				System.Windows.Forms.ComboBox combo = (System.Windows.Forms.ComboBox)control;
-				if (!combo.Items.Contains(value))
-					combo.Items.Add(value);
-				combo.SelectedItem = value;
+				// Picks the entry shown with this text; a list the editor fills when it drops
+				// down gets the entry added first.
+				ComboBox combo = (ComboBox)control;
+				object entry = null;
+				foreach (object each in combo.Items)
+					if (each.ToString() == (string)value)
+						entry = each;
+				if (entry == null)
+					combo.Items.Add(entry = value);
+				combo.SelectedItem = entry;
 			}
 			else
 				control.Text = (string)value;
 		}
 
-		static void Set(SequenceItemDefinition item, string name, string text)
+		/// <summary>Focus leaves the editor shown, which commits what it keeps until then.</summary>
+		private void Leave()
 		{
-			((NamedValue)item.Properties.Find(name)).Text = text;
+			typeof(Control).GetMethod("OnLeave", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(m_editor, new object[] { EventArgs.Empty });
 		}
 
-		static string Validate(SequenceHost host)
+		private static void Set(object item, string name, string text)
 		{
-			ProblemList problems = null;
-			host.ValidateDefinition(ref problems);
-			return problems == null ? "" : problems.ToString();
+			((NamedValue)((SequenceItemDefinition)item).Properties.Find(name)).Text = text;
 		}
 
-		static TmExecutableState Run(SequenceHost host)
+		private object InsertAssignment(SequenceGuiHelper helper, object at, string result, string expression)
 		{
-			ManualResetEvent ended = new ManualResetEvent(false);
-			RuntimeThreadExceptionEventHandler failed = (sender, e) => { s_error = e.Exception; ended.Set(); };
-			s_error = null;
-			host.RuntimeThreadExceptionDetected += failed;
-			TmExecutableStateChangeEventHandler handler = (sender, e) =>
-			{
-				if (sender is SequenceRuntime && (e.State == TmExecutableState.Completed || e.State == TmExecutableState.Terminated || e.State == TmExecutableState.Stopped))
-					ended.Set();
-			};
-			host.SequenceRuntimeStateChanged += handler;
-			host.RunSequenceRuntime(null);
-			Assert.True(ended.WaitOne(10000));
-			host.SequenceRuntimeStateChanged -= handler;
-			host.RuntimeThreadExceptionDetected -= failed;
-			return host.SequenceRuntimeState;
+			object item = Insert(helper, "Assignment", at);
+			Enter("ResultCombo", result);
+			Enter("ExpressionTextBox", expression);
+			return item;
 		}
 
-		static Exception s_error;
-
-		static object Value(SequenceHost host, string name)
+		/// <summary>A method call chosen in its editor: object, type, method, then the parameters.</summary>
+		private SequenceItemDefinition InsertCall(SequenceGuiHelper helper, object at, string hostObject, string type, string method, params string[] parameters)
 		{
-			return host.Definition.Builder.Property.Find(name).CurrentValue.GetValue();
-		}
-
-		static FlowControlDefinition Main(SequenceHost host)
-		{
-			return host.Definition.Builder.FlowControl.Find("Main");
-		}
-
-		static SequenceItemDefinition InsertCall(SequenceGuiHelper helper, object at, string hostObject, Type type, System.Reflection.MethodBase method, params string[] parameters)
-		{
-			SequenceItemDefinition item = Insert(helper, "Call", at);
-			item.HostObject = hostObject;
-			Type returnType = (method is System.Reflection.MethodInfo) ? ((System.Reflection.MethodInfo)method).ReturnType : method.DeclaringType;
-			item.MethodCall = helper.Host.Definition.Builder.SequenceItem.CreateMethodCallDefinition(type.FullName, method, returnType);
+			SequenceItemDefinition item = (SequenceItemDefinition)Insert(helper, "Call", at);
+			if (hostObject.Length > 0)
+				Enter("m_objectComboBox", hostObject);
+			if (type.Length > 0)
+				Enter("m_typeComboBox", type);
+			Enter("m_methodComboBox", method);
 			for (int i = 0; i < parameters.Length; i++)
 				if (parameters[i] != null)
 					item.MethodCall.Parameters[i].Text = parameters[i];
 			return item;
 		}
 
-		[Fact]
-		public void ExploreCalls()
+		private static string Problems(SequenceHost host)
 		{
-			SequenceGuiHelper helper = NewHelper();
-			SequenceHost host = helper.Host;
-			host.Definition.Builder.Property.Add("X", typeof(int).FullName, 3, Access.Public);
-			host.Definition.Builder.Property.Add("M", typeof(int).FullName, 0, Access.Public);
-			host.Definition.Builder.Property.Add("P", typeof(int).FullName, 0, Access.Public);
-			host.Definition.Builder.Property.Add("OK", typeof(bool).FullName, false, Access.Public);
-			host.Definition.Builder.Property.Add("S", typeof(string).FullName, "", Access.Public);
-			host.Definition.Builder.Property.Add("SB", typeof(StringBuilder).FullName, null, Access.Private); PropertyDefinition sb = host.Definition.Builder.Property.Find("SB");
-			SequenceItemDefinition create = host.Definition.Builder.SequenceItem.AddCreationItem(sb, string.Empty);
-			m_out.WriteLine("create: " + create);
-			SequenceItemDefinition a = InsertCall(helper, Main(host), "", typeof(Math), typeof(Math).GetMethod("Max", new Type[] { typeof(int), typeof(int) }), "@M", "@X", "10");
-			SequenceItemDefinition b = InsertCall(helper, a, "", typeof(System.Threading.Interlocked), typeof(System.Threading.Interlocked).GetMethod("Increment", new Type[] { typeof(int).MakeByRefType() }), null, "@X");
-			SequenceItemDefinition c = InsertCall(helper, b, "", typeof(int), typeof(int).GetMethod("TryParse", new Type[] { typeof(string), typeof(int).MakeByRefType() }), "@OK", "42", "@P");
-			SequenceItemDefinition d = InsertCall(helper, c, "SB", typeof(StringBuilder), typeof(StringBuilder).GetMethod("Append", new Type[] { typeof(string) }), null, "abc");
-			SequenceItemDefinition e = InsertCall(helper, d, "SB", typeof(StringBuilder), typeof(StringBuilder).GetMethod("ToString", new Type[0]), "@S");
-			foreach (SequenceItemDefinition i in new SequenceItemDefinition[] { a, b, c, d, e })
+			ProblemList problems = null;
+			host.ValidateDefinition(ref problems);
+			return (problems == null) ? string.Empty : problems.ToString();
+		}
+
+		private TmExecutableState Run(SequenceHost host)
+		{
+			ManualResetEvent ended = new ManualResetEvent(false);
+			TmExecutableStateChangeEventHandler changed = (sender, e) =>
 			{
-				string t = i.Name + ": " + i.MethodCall.FullName;
-				foreach (NamedValue v in i.MethodCall.Parameters) t += " [" + v.Name + " " + v.Direction + " " + v.Text + "]";
-				m_out.WriteLine(t);
-			}
-			m_out.WriteLine("validate: " + Validate(host));
-			m_out.WriteLine("run: " + Run(host) + " " + host.SequenceRuntimeOutcome + " err=" + s_error);
-			foreach (string n in new string[] { "X", "M", "P", "OK", "S", "SB" })
-				m_out.WriteLine(n + "=" + Value(host, n));
+				if (sender is SequenceRuntime && (e.State == TmExecutableState.Completed || e.State == TmExecutableState.Terminated || e.State == TmExecutableState.Stopped))
+					ended.Set();
+			};
+			RuntimeThreadExceptionEventHandler failed = (sender, e) => { m_runError = e.Exception; ended.Set(); };
+			m_runError = null;
+			host.SequenceRuntimeStateChanged += changed;
+			host.RuntimeThreadExceptionDetected += failed;
+			host.RunSequenceRuntime(null);
+			Assert.True(ended.WaitOne(10000));
+			host.SequenceRuntimeStateChanged -= changed;
+			host.RuntimeThreadExceptionDetected -= failed;
+			return host.SequenceRuntimeState;
+		}
+
+		/// <summary>Runs to the end and checks that the run completed.</summary>
+		private void RunToCompletion(SequenceHost host)
+		{
+			TmExecutableState state = Run(host);
+			Assert.True(state == TmExecutableState.Completed, state + ": " + m_runError);
+		}
+
+		private static object Value(SequenceGuiHelper helper, string variable)
+		{
+			return helper.Host.Definition.Builder.Property.Find(variable).CurrentValue.GetValue();
+		}
+
+		#endregion
+
+		#region One test a kind of step
+
+		[Fact]
+		public void MethodCallsRunAConstructorAndStaticAndInstanceMethodsWithEachDirection()
+		{
+			SequenceGuiHelper helper = NewHelper("X", typeof(int), 3, "M", typeof(int), 0, "P", typeof(decimal), 0m,
+				"Ok", typeof(bool), false, "S", typeof(string), string.Empty);
+			SequenceHost host = helper.Host;
+			// A new private object variable gets an enabled creation item in Initialize, as the
+			// variable editor adds it.
+			host.Definition.Builder.Property.Add("SB", typeof(StringBuilder).FullName, null, Access.Private);
+			SequenceItemDefinition create = host.Definition.Builder.SequenceItem.AddCreationItem(
+				host.Definition.Builder.Property.Find("SB"), string.Empty);
+			Assert.Same(create, host.Definition.Builder.SequenceItem.Find("Initialize", "Items", "Create_SB"));
+			host.AddTypeAlternate(typeof(Math).FullName, string.Empty);
+			host.AddTypeAlternate(typeof(Interlocked).FullName, string.Empty);
+			host.AddTypeAlternate(typeof(decimal).FullName, string.Empty);
+
+			// Inserted at Main one before the other, so they run in the reverse order.
+			InsertCall(helper, Main(helper), "@SB", string.Empty, "ToString()", "@S");
+			InsertCall(helper, Main(helper), "@SB", string.Empty, "Append(String)", null, "abc");
+			InsertCall(helper, Main(helper), string.Empty, "Decimal", "TryParse(String, Decimal&)", "@Ok", "42", "@P");
+			SequenceItemDefinition increment = InsertCall(helper, Main(helper), string.Empty, "Interlocked", "Increment(Int32&)", null, "@X");
+			// Each method the editor offers can be chosen; the generic ones are not offered.
+			ComboBox methods = (ComboBox)m_editor.Controls.Find("m_methodComboBox", true)[0];
+			for (int i = 0; i < methods.Items.Count; i++)
+				methods.SelectedIndex = i;
+			Enter("m_methodComboBox", "Increment(Int32&)");
+			increment.MethodCall.Parameters[1].Text = "@X";
+			InsertCall(helper, Main(helper), string.Empty, "Math", "Max(Int32, Int32)", "@M", "@X", "10");
+
+			Assert.Equal(string.Empty, Problems(host));
+			RunToCompletion(host);
+			Assert.Equal(10, Value(helper, "M"));
+			Assert.Equal(4, Value(helper, "X"));
+			Assert.Equal(true, Value(helper, "Ok"));
+			Assert.Equal(42m, Value(helper, "P"));
+			Assert.Equal("abc", Value(helper, "S"));
 		}
 
 		[Fact]
-		public void ExploreLimit()
+		public void AssignmentsComputeArithmeticComparisonAndUnaryExpressions()
 		{
-			SequenceGuiHelper helper = NewHelper();
-			SequenceHost host = helper.Host;
-			CollectingListener listener = new CollectingListener("steps");
-			host.AddResultsListener(listener);
-			host.Definition.Builder.Property.Add("V", typeof(double).FullName, 1.5, Access.Public);
-			host.Definition.Builder.Property.Add("N", typeof(int).FullName, 7, Access.Public);
-			SequenceItemDefinition a = Insert(helper, "LimitCheck", Main(host));
-			Enter("m_valueComboBox", "@V");
-			foreach (NamedValue v in a.Properties) m_out.WriteLine(" [" + v.Name + " " + v.TypeId + " " + v.Text + " " + v.Direction + "]");
-			Enter("m_minimumComboBox", "1");
-			Enter("m_maximumComboBox", "2");
-			Enter("m_unitsComboBox", "V");
-			Enter("m_prefixComboBox", "Milli");
-			Enter("m_digitsNumericUpDown", 4);
-			string t = "";
-			foreach (NamedValue v in a.Properties) t += " [" + v.Name + " " + v.TypeId + " " + v.Text + "]";
-			m_out.WriteLine(a + t);
-			SequenceItemDefinition b = Insert(helper, "PublishResult", a);
-			Enter("m_valueComboBox", "@N");
-			t = "";
-			foreach (NamedValue v in b.Properties) t += " [" + v.Name + " " + v.TypeId + " " + v.Text + "]";
-			m_out.WriteLine(b + t);
-			m_out.WriteLine("validate: " + Validate(host));
-			m_out.WriteLine("run: " + Run(host) + " " + host.SequenceRuntimeOutcome + " err=" + s_error);
-			foreach (object r in listener.Received) m_out.WriteLine("result " + r);
+			SequenceGuiHelper helper = NewHelper("X", typeof(int), 3, "B", typeof(bool), false);
+			object first = InsertAssignment(helper, Main(helper), "@X", "-(X * 2) + 1");
+			InsertAssignment(helper, first, "@B", "X < 0 && !B");
+
+			Assert.Equal(string.Empty, Problems(helper.Host));
+			RunToCompletion(helper.Host);
+			Assert.Equal(-5, Value(helper, "X"));
+			Assert.Equal(true, Value(helper, "B"));
 		}
 
 		[Fact]
-		public void ExploreKinds()
+		public void MalformedExpressionIsReportedAndNotRun()
 		{
-			SequenceGuiHelper helper = NewHelper();
-			SequenceHost host = helper.Host;
-			object at = Main(host);
-			foreach (string key in new string[] { "Call", "DirectIO", "Assignment", "PublishResult", "LimitCheck", "Group", "IfThen", "ForLoop", "TryCatch", "RoutineCall", "LocalRoutine", "ExternalRoutine" })
-			{
-				try {
-				object item = Insert(helper, key, at);
-				NamedDefinition nd = item as NamedDefinition;
-				if (item == null) item = s_editor.SelectedObject;
-				nd = item as NamedDefinition;
-				SequenceContentKind k = nd.ContentKind;
-				m_out.WriteLine(key + ": " + nd.GetType().Name + " " + nd.FullName + " host='" + ((nd is SequenceItemDefinition) ? ((SequenceItemDefinition)nd).HostObject : "") + "' kind=" + (k == null ? "NULL" : k.SectionName + " " + k.EditorTypeId));
-				} catch (Exception e) { m_out.WriteLine(key + " FAIL " + e); }
-			}
-			helper.UpdateSequenceNodes();
-			foreach (SequenceNode n in helper.GetSequenceNodes())
-				m_out.WriteLine(n.ID + " p" + n.ParentID + " " + n.Name + " img" + n.ImageIndex + " " + (n.SeqItem == null ? "null" : n.SeqItem.GetType().Name));
+			SequenceGuiHelper helper = NewHelper("X", typeof(int), 3);
+			InsertAssignment(helper, Main(helper), "@X", "X * (2 +");
+
+			Assert.Contains("Expression error", Problems(helper.Host));
+			Assert.Equal(TmExecutableState.Terminated, Run(helper.Host));
+			Assert.Equal(Outcome.Error, helper.Host.SequenceRuntimeOutcome);
+			Assert.Equal(3, Value(helper, "X"));
 		}
 
 		[Fact]
-		public void ExploreDirectIO()
+		public void ObsoleteAssignmentEditorOpensOnItsMethodCallAndTheStepRuns()
 		{
-			SequenceGuiHelper helper = NewHelper();
-			SequenceHost host = helper.Host;
-			host.Definition.Builder.Property.Add("V", typeof(double).FullName, 1.2345, Access.Public);
-			host.Definition.Builder.Property.Add("D", typeof(Agilent.TMFramework.InstrumentIO.DirectIO).FullName, null, Access.Private);
-			SequenceItemDefinition create = host.Definition.Builder.SequenceItem.AddCreationItem(host.Definition.Builder.Property.Find("D"), string.Empty);
-			create.MethodCall.Parameters[1].Text = "echo";
-			object at = Main(host);
-			Type[] types = { typeof(string), typeof(double), typeof(int), typeof(byte), typeof(short), typeof(byte[]), typeof(double[]), typeof(int[]), typeof(short[]) };
-			for (int i = 0; i < types.Length; i++)
-			{
-				host.Definition.Builder.Property.Add("R" + i, types[i].FullName, null, Access.Public);
-				SequenceItemDefinition item = Insert(helper, "DirectIO", at);
-				at = item;
-				Enter("DirectIOComboBox", "@D");
-				Enter("CommandTextBox", types[i].IsArray ? "{V:F2},{V},7" : (i == 0 ? "MEAS {V} {V:F2}" : "{V:F2}"));
-				Enter("SaveResponseCheckBox", true);
-				Enter("ResponseComboBox", "@R" + i);
-				Set(item, "ResponseTypeId", types[i].FullName);
-				string t = item.ToString();
-				foreach (NamedValue v in item.Properties) t += " [" + v.Name + " " + v.TypeId + " " + v.Text + "]";
-				m_out.WriteLine(t);
-			}
-			m_out.WriteLine("validate: " + Validate(host));
-			m_out.WriteLine("run: " + Run(host) + " " + host.SequenceRuntimeOutcome + " err=" + s_error);
-			for (int i = 0; i < types.Length; i++)
-			{
-				object v = Value(host, "R" + i);
-				string text = v is Array ? string.Join(";", Array.ConvertAll(((Array)v).Cast<object>().ToArray(), x => x.ToString())) : Convert.ToString(v);
-				m_out.WriteLine("R" + i + "=" + (v == null ? "null" : v.GetType().Name) + " " + text);
-			}
-		}
-
-		static object List(SequenceGuiHelper helper, object item, string name)
-		{
-			int id = NodeId(helper, item);
-			foreach (SequenceNode node in helper.GetSequenceNodes())
-				if (node.ParentID == id && node.Name == name)
-					return node.SeqItem;
-			throw new ArgumentException("no list " + name);
-		}
-
-		static SequenceItemDefinition Assign(SequenceGuiHelper helper, object at, string result, string expression)
-		{
-			SequenceItemDefinition item = Insert(helper, "Assignment", at);
-			Set(item, "Result", result);
-			Set(item, "Expression", expression);
-			return item;
-		}
-
-		[Fact]
-		public void ExploreFlow()
-		{
-			SequenceGuiHelper helper = NewHelper();
-			SequenceHost host = helper.Host;
-			host.Definition.Builder.Property.Add("C", typeof(int).FullName, 0, Access.Public);
-			host.Definition.Builder.Property.Add("T", typeof(int).FullName, 0, Access.Public);
-			host.Definition.Builder.Property.Add("B", typeof(bool).FullName, true, Access.Public);
-			SequenceItemDefinition group = Insert(helper, "Group", Main(host));
-			Assign(helper, group, "@C", "C + 1");
-			SequenceItemDefinition ifThen = Insert(helper, "IfThen", group);
-			Set(ifThen, "Condition", "@B");
-			Assign(helper, List(helper, ifThen, "Then"), "@T", "T + 1");
-			Assign(helper, List(helper, ifThen, "Else"), "@T", "T + 2");
-			SequenceItemDefinition loop = Insert(helper, "ForLoop", ifThen);
-			Set(loop, "Count", "3");
-			Assign(helper, loop, "@C", "C + 10");
-			SequenceItemDefinition tryCatch = Insert(helper, "TryCatch", loop);
-			InsertCall(helper, List(helper, tryCatch, "Try"), "", typeof(int), typeof(int).GetMethod("Parse", new Type[] { typeof(string) }), "@C", "x");
-			Assign(helper, List(helper, tryCatch, "Catch"), "@T", "T + 100");
-			foreach (SequenceNode n in helper.GetSequenceNodes())
-				m_out.WriteLine(n.ID + " p" + n.ParentID + " " + n.Name + " " + n.ItemSummary);
-			foreach (NamedValue v in ifThen.Properties) m_out.WriteLine(" if [" + v.Name + " " + v.TypeId + " " + v.Text + " " + v.Direction + "]");
-			m_out.WriteLine("IsGroup " + helper.IsGroup(group.ContentKind));
-			m_out.WriteLine("validate: " + Validate(host));
-			m_out.WriteLine("run: " + Run(host) + " " + host.SequenceRuntimeOutcome + " err=" + s_error);
-			foreach (string n in new string[] { "C", "T", "B" })
-				m_out.WriteLine(n + "=" + Value(host, n));
-		}
-
-		[Fact]
-		public void ExploreRoutines()
-		{
-			string file = SequenceDefinitionTests.WriteDefinition(SequenceDefinitionTests.CreateHostWithAssignment().Definition);
-			SequenceGuiHelper helper = NewHelper();
-			SequenceHost host = helper.Host;
-			host.Definition.Builder.Property.Add("Y", typeof(int).FullName, 5, Access.Public);
-			host.Definition.Builder.Property.Add("P", typeof(string).FullName, "", Access.Public);
-			helper.UpdateSequenceNodes();
-			object routines = null;
-			foreach (SequenceNode n in helper.GetSequenceNodes()) if (n.Name == SequenceGuiHelper.Routines) routines = n;
-			int rid = ((SequenceNode)routines).ID;
-			SequenceContentKind lk = null, ek = null;
-			foreach (SequenceContentKind each in SequenceHost.SequenceContentKinds) { if (each.SectionName.EndsWith("/LocalRoutine")) lk = each; if (each.SectionName.EndsWith("/ExternalRoutine")) ek = each; }
-			Editor fe = (Editor)host.CreateInstance(lk.EditorTypeId); fe.Helper = helper;
-			FlowControlDefinition routine = (FlowControlDefinition)fe.CreateNewSelectedObject(lk, rid);
-			fe.InsertSelectedObject(lk, rid);
-			s_editor = fe;
-			Enter("m_policySelector", "Initialization");
-			m_out.WriteLine("routine " + routine.FullName + " policy=" + routine.RunPolicy);
-			InsertCall(helper, routine, "", typeof(Agilent.TMFramework.Configuration.PolicyOverride), typeof(Agilent.TMFramework.Configuration.PolicyOverride).GetProperty("CurrentPolicy").GetGetMethod(), "@P");
-			helper.UpdateSequenceNodes();
-			Editor ee = (Editor)host.CreateInstance(ek.EditorTypeId); ee.Helper = helper;
-			rid = NodeId(helper, null);
-			foreach (SequenceNode n in helper.GetSequenceNodes()) if (n.Name == SequenceGuiHelper.Routines) rid = n.ID;
-			ExternalSequenceDefinition ext = (ExternalSequenceDefinition)ee.CreateNewSelectedObject(ek, rid);
-			s_editor = ee;
-			Enter("FileNameComboBox", file);
-			ee.InsertSelectedObject(ek, rid);
-			m_out.WriteLine("external " + ext.FullName + " file=" + ext.FileName);
-			SequenceItemDefinition call2 = Insert(helper, "RoutineCall", Main(host));
-			Enter("m_routineComboBox", ext.Name.Substring("External.".Length));
-			foreach (NamedValue v in call2.Properties) m_out.WriteLine(" call2 [" + v.Name + " " + v.TypeId + " " + v.Text + " " + v.Direction + "]");
-			Set(call2, "X", "@Y");
-			SequenceItemDefinition call1 = Insert(helper, "RoutineCall", Main(host));
-			Enter("m_routineComboBox", routine.Name.Substring("Shared.".Length));
-			foreach (SequenceNode n in helper.GetSequenceNodes())
-				m_out.WriteLine(n.ID + " p" + n.ParentID + " " + n.Name + " " + n.ItemSummary);
-			m_out.WriteLine("validate: " + Validate(host));
-			m_out.WriteLine("run: " + Run(host) + " " + host.SequenceRuntimeOutcome + " err=" + s_error);
-			foreach (string n in new string[] { "Y", "P" })
-				m_out.WriteLine(n + "=" + Value(host, n));
-		}
-
-		[Fact]
-		public void ExploreObsolete()
-		{
-			SequenceGuiHelper helper = NewHelper();
-			SequenceHost host = helper.Host;
-			host.Definition.Builder.Property.Add("X", typeof(int).FullName, 3, Access.Public);
-			SequenceItemDefinition item = Insert(helper, "Call", Main(host));
+			SequenceGuiHelper helper = NewHelper("X", typeof(int), 3);
+			SequenceItemDefinition item = (SequenceItemDefinition)Insert(helper, "Call", Main(helper));
 #pragma warning disable 618
-			Editor editor = (Editor)host.CreateInstance(typeof(AssignmentItemEditor).FullName);
+			m_editor = (Editor)helper.Host.CreateInstance(typeof(AssignmentItemEditor).FullName);
 #pragma warning restore 618
-			editor.Helper = helper;
-			editor.SelectedObject = item;
-			s_editor = editor;
+			m_editor.Helper = helper;
+			m_editor.SelectedObject = item;
 			Enter("m_resultComboBox", "@X");
 			Enter("m_value1ComboBox", "@X");
 			Enter("m_operator2ComboBox", "+");
 			Enter("m_value2ComboBox", "5");
 			Enter("m_negateCheckBox", true);
-			string t = item.MethodCall.FullName;
-			foreach (NamedValue v in item.MethodCall.Parameters) t += " [" + v.Name + " " + v.TypeId + " " + v.Text + " " + v.Direction + "]";
-			m_out.WriteLine(t + " summary=" + editor.Summary);
-			m_out.WriteLine("validate: " + Validate(host));
-			m_out.WriteLine("run: " + Run(host) + " " + host.SequenceRuntimeOutcome + " err=" + s_error);
-			m_out.WriteLine("X=" + Value(host, "X"));
+
+			Assert.Equal(typeof(Assignment).FullName, item.MethodCall.InterfaceId);
+			Assert.Equal(string.Empty, Problems(helper.Host));
+			RunToCompletion(helper.Host);
+			Assert.Equal(-8, Value(helper, "X"));
 		}
 
 		[Fact]
-		public void ExploreCallEditor()
+		public void LimitChecksPublishDecoratedResultsAndAFailingCheckFailsTheSequence()
 		{
-			SequenceGuiHelper helper = NewHelper();
+			SequenceGuiHelper helper = NewHelper("V", typeof(double), 1.5, "N", typeof(int), 7, "S", typeof(string), "b");
+			CollectingListener listener = new CollectingListener("limit checks");
+			helper.Host.AddResultsListener(listener);
+
+			// A text value makes the check single-sided: equal to its one limit.
+			Insert(helper, "LimitCheck", Main(helper));
+			Enter("m_valueComboBox", "@S");
+			Enter("m_minimumComboBox", "a");
+			Insert(helper, "PublishResult", Main(helper));
+			Enter("m_valueComboBox", "@N");
+			Insert(helper, "LimitCheck", Main(helper));
+			Enter("m_valueComboBox", "@V");
+			Enter("m_minimumComboBox", "1");
+			Enter("m_maximumComboBox", "2");
+			Enter("m_unitsComboBox", "V");
+			Enter("m_prefixComboBox", "Milli");
+			Enter("m_digitsNumericUpDown", 4);
+
+			Assert.Equal(string.Empty, Problems(helper.Host));
+			RunToCompletion(helper.Host);
+			helper.Host.RemoveResultsListener(listener);
+			Assert.Equal(Outcome.Fail, helper.Host.SequenceRuntimeOutcome);
+			Result[] results = listener.Received.ToArray();
+			Assert.Equal(3, results.Length);
+			Assert.Equal(ResultStatus.Pass, results[0].Status);
+			FloatDecorations decorations = (FloatDecorations)results[0].Decorations;
+			Assert.Equal("V", decorations.Units);
+			Assert.Equal(SiPrefix.Milli, decorations.Prefix);
+			Assert.Equal(4, decorations.SignificantDigits);
+			Assert.Equal(7, results[1].Value);
+			Assert.Equal(ResultStatus.None, results[1].Status);
+			Assert.Equal(ResultStatus.Fail, results[2].Status);
+		}
+
+		[Fact]
+		public void DirectIOSendsItsFormattedCommandToTheEchoInstrumentAndSavesEachResponseType()
+		{
+			SequenceGuiHelper helper = NewHelper("V", typeof(double), 1.2345);
 			SequenceHost host = helper.Host;
-			host.Definition.Builder.Property.Add("X", typeof(int).FullName, 3, Access.Public);
-			host.Definition.Builder.Property.Add("M", typeof(int).FullName, 0, Access.Public);
-			host.Definition.Builder.Property.Add("SB", typeof(StringBuilder).FullName, null, Access.Private);
-			host.AddTypeAlternate(typeof(Math).FullName, "");
-			m_out.WriteLine("alternates " + host.GetTypeAlternatesCount());
-			SequenceItemDefinition item = Insert(helper, "Call", Main(host));
-			System.Windows.Forms.ComboBox types = (System.Windows.Forms.ComboBox)s_editor.Controls.Find("m_typeComboBox", true)[0];
-			System.Windows.Forms.ComboBox methods = (System.Windows.Forms.ComboBox)s_editor.Controls.Find("m_methodComboBox", true)[0];
-			m_out.WriteLine("types: " + string.Join(", ", types.Items.Cast<object>().Select(o => o.ToString()).ToArray()) + " style " + types.DropDownStyle + " " + methods.DropDownStyle);
-			foreach (object o in types.Items) if (o.ToString().Contains("Math")) types.SelectedItem = o;
-			m_out.WriteLine("methods: " + string.Join(" | ", methods.Items.Cast<object>().Select(o => o.ToString()).Where(x => x.Contains("Max")).ToArray()));
-			foreach (object o in methods.Items) if (o.ToString() == "Max(Int32, Int32)") methods.SelectedItem = o;
-			m_out.WriteLine("call " + (item.MethodCall == null ? "null" : item.MethodCall.FullName));
-			SequenceItemDefinition item2 = Insert(helper, "Call", item);
-			Enter("m_objectComboBox", "@SB");
-			types = (System.Windows.Forms.ComboBox)s_editor.Controls.Find("m_typeComboBox", true)[0];
-			methods = (System.Windows.Forms.ComboBox)s_editor.Controls.Find("m_methodComboBox", true)[0];
-			m_out.WriteLine("host=" + item2.HostObject + " types: " + string.Join(", ", types.Items.Cast<object>().Select(o => o.ToString()).ToArray()) + " sel=" + types.SelectedIndex);
-			m_out.WriteLine("methods: " + string.Join(" | ", methods.Items.Cast<object>().Select(o => o.ToString()).Take(12).ToArray()));
+			host.Definition.Builder.Property.Add("D", typeof(DirectIO).FullName, null, Access.Private);
+			SequenceItemDefinition create = host.Definition.Builder.SequenceItem.AddCreationItem(
+				host.Definition.Builder.Property.Find("D"), string.Empty);
+			create.MethodCall.Parameters[1].Text = "echo";
+			// Shown before anything is selected, the editor creates an item of its own kind.
+			using (Form form = new Form())
+			{
+				DirectIOItemEditor shown = new DirectIOItemEditor();
+				shown.Helper = helper;
+				form.Controls.Add(shown);
+				form.Show();
+				Assert.IsType<DirectIOItemDefinition>(shown.SelectedObject);
+			}
+			Type[] responses = { typeof(string), typeof(double), typeof(int), typeof(byte), typeof(short),
+				typeof(byte[]), typeof(double[]), typeof(int[]), typeof(short[]) };
+			object at = Main(helper);
+			for (int i = 0; i < responses.Length; i++)
+			{
+				host.Definition.Builder.Property.Add("R" + i, responses[i].FullName, null, Access.Public);
+				at = Insert(helper, "DirectIO", at);
+				Enter("DirectIOComboBox", "@D");
+				Enter("CommandTextBox", (i == 0) ? "MEAS {V} {V:F2}" : responses[i].IsArray ? "{V:F2},{V},7" : "{V:F2}");
+				Enter("SaveResponseCheckBox", true);
+				Enter("ResponseComboBox", "@R" + i);
+				Leave();
+			}
+
+			Assert.Equal(string.Empty, Problems(host));
+			RunToCompletion(host);
+			Assert.Equal("MEAS 1.2345 1.23", Value(helper, "R0"));
+			Assert.Equal(1.23, Value(helper, "R1"));
+			Assert.Equal(1, Value(helper, "R2"));
+			Assert.Equal((byte)1, Value(helper, "R3"));
+			Assert.Equal((short)1, Value(helper, "R4"));
+			Assert.Equal(new byte[] { 1, 1, 7 }, Value(helper, "R5"));
+			Assert.Equal(new double[] { 1.23, 1.2345, 7 }, Value(helper, "R6"));
+			Assert.Equal(new int[] { 1, 1, 7 }, Value(helper, "R7"));
+			Assert.Equal(new short[] { 1, 1, 7 }, Value(helper, "R8"));
+		}
+
+		/// <summary>
+		/// In Main: a group adding 1 to C, then an if on B (Then adds 1 to T, Else 2), a loop of
+		/// the count adding 10 to C, a try dividing C by the divisor whose catch adds 100 to T.
+		/// </summary>
+		private SequenceGuiHelper RunFlowControl(bool condition, int count, int divisor)
+		{
+			SequenceGuiHelper helper = NewHelper("C", typeof(int), 0, "T", typeof(int), 0,
+				"B", typeof(bool), condition, "Divisor", typeof(int), divisor);
+			object tryCatch = Insert(helper, "TryCatch", Main(helper));
+			InsertAssignment(helper, Child(helper, tryCatch, "Try"), "@C", "C / Divisor");
+			InsertAssignment(helper, Child(helper, tryCatch, "Catch"), "@T", "T + 100");
+			object loop = Insert(helper, "ForLoop", Main(helper));
+			Set(loop, "Count", count.ToString());
+			InsertAssignment(helper, loop, "@C", "C + 10");
+			object ifThen = Insert(helper, "IfThen", Main(helper));
+			Set(ifThen, "Condition", "@B");
+			InsertAssignment(helper, Child(helper, ifThen, "Then"), "@T", "T + 1");
+			InsertAssignment(helper, Child(helper, ifThen, "Else"), "@T", "T + 2");
+			object group = Insert(helper, "Group", Main(helper));
+			InsertAssignment(helper, group, "@C", "C + 1");
+
+			Assert.True(helper.IsGroup(((NamedDefinition)group).ContentKind));
+			Assert.False(helper.IsGroup(((NamedDefinition)ifThen).ContentKind));
+			Assert.Equal(string.Empty, Problems(helper.Host));
+			RunToCompletion(helper.Host);
+			return helper;
 		}
 
 		[Fact]
-		public void ScratchWriteFiles()
+		public void GroupIfLoopAndTryRunTheirListsAndTheCatchTakesAFailure()
 		{
-			SequenceHost ext = SequenceDefinitionTests.CreateHostWithAssignment();
-			System.IO.File.Copy(SequenceDefinitionTests.WriteDefinition(ext.Definition), "/tmp/steps/ext.tsd", true);
-			SequenceHost host = new SequenceHost();
-			host.CreateDefinition("GuiSteps", "tests", "", new string[0], "");
-			SequenceDefinitionBuilder b = host.Definition.Builder;
-			b.Property.Add("X", typeof(int).FullName, 3, Access.Public);
-			b.Property.Add("M", typeof(int).FullName, 0, Access.Public);
-			b.Property.Add("B", typeof(bool).FullName, false, Access.Public);
-			b.Property.Add("V", typeof(double).FullName, 1.2345, Access.Public);
-			b.Property.Add("N", typeof(int).FullName, 7, Access.Public);
-			b.Property.Add("S", typeof(string).FullName, "", Access.Public);
-			b.Property.Add("R", typeof(double).FullName, 0.0, Access.Public);
-			b.Property.Add("RS", typeof(string).FullName, "", Access.Public);
-			b.Property.Add("Y", typeof(int).FullName, 5, Access.Public);
-			b.Property.Add("P", typeof(string).FullName, "", Access.Public);
-			b.Property.Add("D", typeof(Agilent.TMFramework.InstrumentIO.DirectIO).FullName, null, Access.Private);
-			b.SequenceItem.AddCreationItem(b.Property.Find("D"), string.Empty).MethodCall.Parameters[1].Text = "echo";
-			b.Property.Add("SB", typeof(StringBuilder).FullName, null, Access.Private);
-			b.SequenceItem.AddCreationItem(b.Property.Find("SB"), string.Empty);
-			System.IO.File.Copy(SequenceDefinitionTests.WriteDefinition(host.Definition), "/tmp/steps/vars.tsd", true);
+			SequenceGuiHelper helper = RunFlowControl(true, 3, 0);
+			Assert.Equal(31, Value(helper, "C"));
+			Assert.Equal(101, Value(helper, "T"));
 		}
 
 		[Fact]
-		public void ExploreStatusBox()
+		public void RoutineCallRunsItsRoutineUnderItsPolicyAndExternalRoutineExposesItsVariables()
 		{
-			SequenceGuiHelper helper = NewHelper();
-			SequenceHost host = helper.Host;
-			host.Definition.Builder.Property.Add("X", typeof(int).FullName, 3, Access.Public);
-			SequenceItemDefinition a = Insert(helper, "Assignment", Main(host));
-			System.Windows.Forms.Form form = new System.Windows.Forms.Form();
-			form.ClientSize = new System.Drawing.Size(700, 470);
-			s_editor.Dock = System.Windows.Forms.DockStyle.Fill;
-			form.Controls.Add(s_editor);
-			form.Show();
-			System.Windows.Forms.Application.DoEvents();
-			System.Windows.Forms.Control expr = s_editor.Controls.Find("ExpressionTextBox", true)[0];
-			System.Windows.Forms.Control status = s_editor.Controls.Find("StatusTextBox", true)[0];
-			System.Windows.Forms.Control combo = s_editor.Controls.Find("ResultCombo", true)[0];
-			expr.Focus();
-			System.Windows.Forms.Application.DoEvents();
-			expr.Text = "X * (2 +";
-			combo.Focus();
-			System.Windows.Forms.Application.DoEvents();
-			m_out.WriteLine("focused expr? " + expr.Focused + " status visible=" + status.Visible + " text=" + status.Text + " bounds=" + status.Bounds + " expr=" + expr.Bounds + " parent=" + status.Parent.Name + " editor=" + s_editor.Bounds);
-			foreach (System.Windows.Forms.Control c in s_editor.Controls) m_out.WriteLine("  " + c.Name + " " + c.Bounds + " " + c.Visible);
-			form.Close();
+			// The external file lies in the sequences folder, where the editor's list finds it by
+			// its name.
+			string file = SequenceDefinitionTests.WriteDefinition(SequenceDefinitionTests.CreateHostWithAssignment().Definition);
+			string name = Guid.NewGuid().ToString("N") + ".tsd";
+			string inSequencesFolder = System.IO.Path.Combine(SequenceHost.DefaultAssemblyDir, name);
+			System.IO.File.Move(file, inSequencesFolder);
+			try
+			{
+				RunRoutines(name);
+			}
+			finally
+			{
+				System.IO.File.Delete(inSequencesFolder);
+			}
+		}
+
+		private void RunRoutines(string file)
+		{
+			SequenceGuiHelper helper = NewHelper("Y", typeof(int), 5, "Policy", typeof(string), string.Empty);
+
+			FlowControlDefinition routine = (FlowControlDefinition)InsertAt(helper, "LocalRoutine", SequenceGuiHelper.Routines);
+			Enter("m_policySelector", "Initialization");
+			// A call of the property that tells the policy in force, made as the method-call
+			// editor makes it (it offers methods, not property accessors).
+			SequenceItemDefinition probe = (SequenceItemDefinition)Insert(helper, "Call", routine);
+			MethodInfo getter = typeof(PolicyOverride).GetProperty("CurrentPolicy").GetGetMethod();
+			probe.MethodCall = helper.Host.Definition.Builder.SequenceItem.CreateMethodCallDefinition(
+				typeof(PolicyOverride).FullName, getter, getter.ReturnType);
+			probe.MethodCall.Parameters[0].Text = "@Policy";
+			ExternalSequenceDefinition external = (ExternalSequenceDefinition)InsertAt(helper, "ExternalRoutine", SequenceGuiHelper.Routines, file);
+
+			Insert(helper, "RoutineCall", Main(helper));
+			Enter("m_routineComboBox", external.Name.Substring("External.".Length));
+			SequenceItemDefinition externalCall = (SequenceItemDefinition)m_editor.SelectedObject;
+			Assert.NotNull(externalCall.Properties.Find("X"));
+			Set(externalCall, "X", "@Y");
+			Insert(helper, "RoutineCall", Main(helper));
+			Enter("m_routineComboBox", routine.Name.Substring("Shared.".Length));
+
+			Assert.Equal(string.Empty, Problems(helper.Host));
+			RunToCompletion(helper.Host);
+			Assert.Equal("Initialization", Value(helper, "Policy"));
+			Assert.Equal(46, Value(helper, "Y"));
+		}
+
+		/// <summary>Inserts a routine at the Routines node, with the file of an external one.</summary>
+		private object InsertAt(SequenceGuiHelper helper, string kindKey, string nodeName, string fileName = null)
+		{
+			helper.UpdateSequenceNodes();
+			int index = -1;
+			foreach (SequenceNode node in helper.GetSequenceNodes())
+				if (node.Name == nodeName)
+					index = node.ID;
+			SequenceContentKind kind = Kind(kindKey);
+			m_editor = (Editor)helper.Host.CreateInstance(kind.EditorTypeId);
+			m_editor.Helper = helper;
+			object routine = m_editor.CreateNewSelectedObject(kind, index);
+			// The file chosen from the editor's list (set as its list does, without the message
+			// box it shows when the file does not load).
+			if (fileName != null)
+				((ExternalSequenceDefinition)routine).FileName = fileName;
+			m_editor.InsertSelectedObject(kind, index);
+			return routine;
+		}
+
+		#endregion
+
+		#region The rules the steps rest on
+
+		[Fact]
+		public void IfTakesItsOtherBranchALoopOfNoneRunsNothingAndNothingIsCaughtWithoutAFailure()
+		{
+			SequenceGuiHelper helper = RunFlowControl(false, 0, 1);
+			Assert.Equal(1, Value(helper, "C"));
+			Assert.Equal(2, Value(helper, "T"));
 		}
 
 		[Fact]
-		public void ExploreMalformed()
+		public void LimitCheckEditorComparisonsJudgeTheValueAtEachLimit()
 		{
-			SequenceGuiHelper helper = NewHelper();
-			SequenceHost host = helper.Host;
-			host.Definition.Builder.Property.Add("X", typeof(int).FullName, 3, Access.Public);
-			SequenceItemDefinition a = Insert(helper, "Assignment", Main(host));
-			Set(a, "Result", "@X");
-			Set(a, "Expression", "X * (2 + ");
-			m_out.WriteLine("validate: " + Validate(host));
-			m_out.WriteLine("run: " + Run(host) + " " + host.SequenceRuntimeOutcome + " err=" + s_error);
-			m_out.WriteLine("X=" + Value(host, "X"));
+			SequenceGuiHelper helper = NewHelper("V", typeof(double), 1.0, "S", typeof(string), "a");
+			CollectingListener listener = new CollectingListener("comparisons");
+			helper.Host.AddResultsListener(listener);
+			string[,] pairs = { { "<=", "<=" }, { "<", "<" }, { "<=", "<" }, { "<", "<=" } };
+			for (int i = pairs.GetLength(0) - 1; i >= 0; i--)
+			{
+				Insert(helper, "LimitCheck", Main(helper));
+				Enter("m_valueComboBox", "@V");
+				Enter("m_minimumComboBox", "1");
+				Enter("m_maximumComboBox", "2");
+				Enter("m_minCompareComboBox", pairs[i, 0]);
+				Enter("m_maxCompareComboBox", pairs[i, 1]);
+			}
+			foreach (string equality in new string[] { "<>", "=" })
+			{
+				Insert(helper, "LimitCheck", Main(helper));
+				Enter("m_valueComboBox", "@S");
+				Enter("m_minimumComboBox", "a");
+				Enter("m_minCompareComboBox", equality);
+			}
+
+			Assert.Equal(string.Empty, Problems(helper.Host));
+			RunToCompletion(helper.Host);
+			helper.Host.Definition.Builder.Property.Find("V").CurrentValue.SetValue(2.0);
+			RunToCompletion(helper.Host);
+			helper.Host.RemoveResultsListener(listener);
+
+			// At the lower limit, then at the upper: equal, not equal, then the four pairs.
+			string statuses = string.Empty;
+			foreach (Result result in listener.Received)
+				statuses += (result.Status == ResultStatus.Pass) ? "P" : "F";
+			Assert.Equal("PF" + "PFPF" + "PF" + "PFFP", statuses);
 		}
 
 		[Fact]
-		public void ExploreAssign()
+		public void ExpressionOperatorsFollowTheTypesOfTheirOperands()
 		{
-			SequenceGuiHelper helper = NewHelper();
-			SequenceHost host = helper.Host;
-			host.Definition.Builder.Property.Add("X", typeof(int).FullName, 3, Access.Public);
-			host.Definition.Builder.Property.Add("B", typeof(bool).FullName, false, Access.Public);
-			SequenceItemDefinition a = Insert(helper, "Assignment", Main(host));
-			Set(a, "Result", "@X");
-			Set(a, "Expression", "X * 2 + 1");
-			SequenceItemDefinition b = Insert(helper, "Assignment", a);
-			Set(b, "Result", "@B");
-			Set(b, "Expression", "X > 6");
-			m_out.WriteLine("validate: " + Validate(host));
-			m_out.WriteLine("run: " + Run(host) + " " + host.SequenceRuntimeOutcome);
-			m_out.WriteLine("X=" + Value(host, "X") + " B=" + Value(host, "B"));
+			Assert.Equal(3, new SequenceExpression("a / b").Evaluate(new object[] { 7, 2 }));
+			Assert.Equal(3.5, new SequenceExpression("a / b").Evaluate(new object[] { 7.0, 2 }));
+			Assert.Equal(1, new SequenceExpression("a % 2").Evaluate(new object[] { 7 }));
+			Assert.Equal("x1", new SequenceExpression("a + b").Evaluate(new object[] { "x", 1 }));
+			Assert.Equal(true, new SequenceExpression("a == b").Evaluate(new object[] { 2, 2.0 }));
+			Assert.Equal(true, new SequenceExpression("a < b").Evaluate(new object[] { "a", "b" }));
+			Assert.Equal(-5L, new SequenceExpression("-a").Evaluate(new object[] { 5L }));
+			Assert.Equal(true, new SequenceExpression("!a || b && c").Evaluate(new object[] { false, false, false }));
+			Assert.Throws<ArgumentException>(() => new SequenceExpression("a * b").Evaluate(new object[] { true, 2 }));
 		}
+
+		[Fact]
+		public void FormatParserNumbersItsPlaceholdersAndKeepsTheirFormats()
+		{
+			string[] names;
+			Assert.Equal("MEAS {0} {1:F2},{2,5}", FormatParser.ConvertEnhancedFormat("MEAS {V} {V:F2},{W,5}", out names));
+			Assert.Equal(new string[] { "V", "V", "W" }, names);
+			Assert.Equal("*IDN?", FormatParser.ConvertEnhancedFormat("*IDN?", out names));
+			Assert.Empty(names);
+			Assert.Throws<ArgumentException>(() => FormatParser.ConvertEnhancedFormat("VOLT {V", out names));
+		}
+
+		#endregion
 	}
 }

@@ -154,7 +154,7 @@ namespace Agilent.TMFramework.Sequencing.Design
 			// a missing file there fails in the serializer.
 			if ( !System.IO.File.Exists( tempName ) )
 			{
-				tempName = SequenceHost.DefaultAssemblyDir + "\\" + fileName;
+				tempName = Path.Combine( SequenceHost.DefaultAssemblyDir, fileName );
 			}
 
 			try

@@ -393,8 +393,8 @@ namespace Agilent.TMFramework.Sequencing.Design
 
 		/// <summary>
 		/// Drops property and event accessors, operators, members declared on primitive types or on
-		/// object, methods whose return type is neither public nor nested public, and varargs
-		/// methods.
+		/// object, methods whose return type is neither public nor nested public, varargs methods,
+		/// and generic methods, whose open parameter types no step can name.
 		/// </summary>
 		private static bool ExcludeMethod(MethodInfo mInfo)
 		{
@@ -422,6 +422,10 @@ namespace Agilent.TMFramework.Sequencing.Design
 				}
 			}
 			if (mInfo.CallingConvention == CallingConventions.VarArgs)
+			{
+				return true;
+			}
+			if (mInfo.ContainsGenericParameters)
 			{
 				return true;
 			}
