@@ -434,6 +434,11 @@ namespace Sequencing.Tests
 			Assert.Equal(1, builder.Property.Find("X").DefaultValue.GetValue());
 			ArgumentException redefined = Assert.Throws<ArgumentException>(delegate { builder.Property.Add("X", typeof(string).FullName, "a", Access.Public); });
 			Assert.Contains("'X'", redefined.Message);
+
+			// A step is renamed past a later item that has no arguments, such as a new group.
+			builder.SequenceItem.AddSequenceItem("Main", "Items", builder.SequenceItem.CreateDerivedSequenceItem(
+				typeof(FlowControlItemDefinition), "Group1", string.Empty, null, null));
+			Assert.True(helper.Rename(Node(helper, "Assign1"), "Step1"));
 		}
 
 		[Fact]
