@@ -786,7 +786,7 @@ namespace Agilent.TMFramework.Sequencing.Design
                             // ImageResourceName is used as the fallback. In that case the same
                             // bitmap is loaded a second time.
                             string disabledResourceName = ConfigurationData.GetData(null,
-                                kind.SectionName + "/DisabledImageResourceName",
+                                kind.SectionName + "/disabledImageResourceName",
                                 kind.ImageResourceName) as string;
                             Bitmap disabledBitmap = GetBitmap(disabledResourceName);
                             if (disabledBitmap == null)
