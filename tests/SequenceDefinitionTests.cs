@@ -84,5 +84,24 @@ namespace Sequencing.Tests
 			Assert.Equal(TmExecutableState.Completed, host.SequenceRuntimeState);
 			Assert.Equal(42, host.Definition.Builder.Property.Find("X").CurrentValue.GetValue());
 		}
+
+		[Fact]
+		public void RuntimeRefusesToRunAnEditedDefinitionUntilItIsAssembledAgain()
+		{
+			SequenceHost host = CreateHostWithAssignment();
+			SequenceRuntime runtime = new SequenceRuntime();
+			runtime.Definition = host.Definition;
+			runtime.Run();
+			Assert.Equal(TmExecutableState.Completed, runtime.State);
+
+			SequenceItemDefinition item = host.Definition.Builder.SequenceItem.Find("Main", "Items", "Assign1");
+			((NamedValue)item.Properties.Find("Expression")).Text = "X + 1";
+			Assert.Throws<ArgumentException>(() => runtime.Run());
+
+			runtime.Clear();
+			runtime.Run();
+			Assert.Equal(TmExecutableState.Completed, runtime.State);
+			Assert.Equal(43, host.Definition.Builder.Property.Find("X").CurrentValue.GetValue());
+		}
 	}
 }

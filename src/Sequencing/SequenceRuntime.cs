@@ -221,6 +221,9 @@ namespace Agilent.TMFramework.Sequencing
 					initializedFlowControl.ChildStateChanged -= new TmExecutableChildStateChangeEventHandler(TmExecutableChildEventListener);
 				}
 			}
+
+			// Assembled from the definition as it is now.
+			m_needReassembly = false;
 		}
 
 		/// <summary>Setup the runtime sequence tree before running.</summary>
