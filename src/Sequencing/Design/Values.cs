@@ -894,9 +894,9 @@ namespace Agilent.TMFramework.Sequencing.Design
 		{
 			serializer.SetDataVersion(typeof(NamedValue).FullName, s_namedValueSerializationVersion);
 
-			// Direction None is the default and is not written. When reading, a missing attribute
+			// Direction In is the default and is not written. When reading, a missing attribute
 			// keeps the current direction.
-			if(m_direction != ReferenceDirection.In) // none is default, no need to serialize
+			if(m_direction != ReferenceDirection.In) // In is default, no need to serialize
 				serializer.AddValue(s_directionName, m_direction, true);
 
 			base.SerializeData(serializer);
