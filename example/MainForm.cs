@@ -95,6 +95,7 @@ namespace Sequencing.Example
 			runMenu.DropDownItems.Add(NewMenuItem("S&tep", Keys.F10, new EventHandler(Step_Click)));
 			runMenu.DropDownItems.Add(NewMenuItem("R&esume", Keys.F6, new EventHandler(Resume_Click)));
 			runMenu.DropDownItems.Add(NewMenuItem("&Stop", Keys.Shift | Keys.F5, new EventHandler(Stop_Click)));
+			runMenu.DropDownItems.Add(NewMenuItem("Toggle &Breakpoint", Keys.F9, new EventHandler(ToggleBreakpoint_Click)));
 
 			ToolStripMenuItem toolsMenu = new ToolStripMenuItem("&Tools");
 			toolsMenu.DropDownItems.Add(NewMenuItem("&Find Type...", Keys.None, new EventHandler(FindType_Click)));
@@ -644,6 +645,13 @@ namespace Sequencing.Example
 		private void Resume_Click(object sender, EventArgs e)
 		{
 			m_helper.Host.ResumeSequenceRuntime();
+		}
+
+		private void ToggleBreakpoint_Click(object sender, EventArgs e)
+		{
+			SequenceItemDefinition item = SelectedItem as SequenceItemDefinition;
+			if (item != null)
+				item.BreakEnabled = !item.BreakEnabled;
 		}
 
 		private void Stop_Click(object sender, EventArgs e)
