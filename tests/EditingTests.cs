@@ -463,5 +463,32 @@ namespace Sequencing.Tests
 				Assert.Equal("@X", Find<TypingTextBox>(combo).Text);
 			}
 		}
+
+		[Fact]
+		public void RenameFollowsAReferenceOfALimitCheckWhoseEditorChangesItsOverrides()
+		{
+			using (Form form = new Form())
+			{
+				SequenceGuiHelper helper = CreateHelper();
+				SequenceDefinitionBuilder builder = helper.Host.Definition.Builder;
+				builder.Property.Add("X", typeof(int).FullName, 1, Access.Public);
+				SequenceItemDefinition check = builder.SequenceItem.CreateDerivedSequenceItem(
+					typeof(LimitCheckItemDefinition), "Check1", string.Empty, null,
+					builder.SequenceItem.BuildDefaultOverrides(typeof(Agilent.TMFramework.ComponentModel.LimitCheckers.TwoSidedLimitChecker).FullName));
+				Value(check, "MeasuredValue").Text = "@X";
+				Value(check, "LowerLimit").TypeId = typeof(int).FullName;
+				builder.SequenceItem.AddSequenceItem("Main", "Items", check);
+				LimitCheckItemEditor editor = new LimitCheckItemEditor();
+				editor.Helper = helper;
+				form.Controls.Add(editor);
+				editor.SelectedObject = check;
+
+				// The new reference's type differs from the limits', so the editor drops the
+				// item's decoration overrides while the rename goes through them.
+				helper.RegisterUndo("Rename");
+				Assert.True(helper.Rename(Node(helper, "X"), "N"));
+				Assert.Equal("@N", Value(check, "MeasuredValue").Text);
+			}
+		}
 	}
 }

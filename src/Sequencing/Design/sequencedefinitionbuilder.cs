@@ -380,8 +380,10 @@ namespace Agilent.TMFramework.Sequencing.Design
                                     //
                                     if (item.Properties != null)
                                     {
+                                        // A copy: an editor showing the item may change its
+                                        // overrides when a reference in them changes.
                                         foreach(NamedValue property in
-                                            item.Properties)
+                                            new System.Collections.ArrayList(item.Properties))
                                         {
                                             UpdateElementValueReference(property, oldHostName, newHostName);
                                         }
