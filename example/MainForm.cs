@@ -494,6 +494,13 @@ namespace Sequencing.Example
 			try
 			{
 				int index = (editor is PropertyEditor) ? m_helper.GetIndexForNewVariable(node) : node.ID;
+				if (editor.IsDialogRequired)
+				{
+					object inserted = InsertInDialog(editor.GetType(), kind, index);
+					if (inserted != null)
+						RefreshTree(inserted);
+					return;
+				}
 				m_helper.RegisterUndo("Insert " + kind.DisplayName);
 				object item = editor.CreateNewSelectedObject(kind, index);
 				editor.InsertSelectedObject(kind, index);
@@ -503,6 +510,52 @@ namespace Sequencing.Example
 			{
 				ShowError(exception);
 				RefreshTree(SelectedItem);
+			}
+		}
+
+		/// <summary>
+		/// Creates the new object in an editor of that type shown as a modal dialog; OK applies
+		/// what the editor holds (its boxes apply their text as the focus leaves them for OK) and
+		/// inserts it, Cancel inserts nothing. Enter is left to the editor's boxes.
+		/// </summary>
+		/// <returns>The inserted object; null when the dialog was cancelled.</returns>
+		private object InsertInDialog(Type editorType, SequenceContentKind kind, int index)
+		{
+			using (Form dialog = new Form())
+			using (Editor editor = (Editor)Activator.CreateInstance(editorType))
+			{
+				editor.Helper = m_helper;
+				editor.DialogMode = true;
+				editor.Dock = DockStyle.Fill;
+
+				Button ok = new Button();
+				ok.Text = "OK";
+				ok.DialogResult = DialogResult.OK;
+				Button cancel = new Button();
+				cancel.Text = "Cancel";
+				cancel.DialogResult = DialogResult.Cancel;
+				FlowLayoutPanel buttonPanel = new FlowLayoutPanel();
+				buttonPanel.Dock = DockStyle.Bottom;
+				buttonPanel.Height = 36;
+				buttonPanel.FlowDirection = FlowDirection.RightToLeft;
+				buttonPanel.Controls.AddRange(new Control[] { cancel, ok });
+
+				dialog.Text = "Insert " + kind.DisplayName;
+				dialog.ClientSize = new Size(editor.DefaultEditorSize.Width, editor.DefaultEditorSize.Height + buttonPanel.Height);
+				dialog.StartPosition = FormStartPosition.CenterParent;
+				dialog.MinimizeBox = false;
+				dialog.MaximizeBox = false;
+				dialog.ShowInTaskbar = false;
+				dialog.CancelButton = cancel;
+				dialog.Controls.Add(editor);
+				dialog.Controls.Add(buttonPanel);
+
+				object item = editor.CreateNewSelectedObject(kind, index);
+				if (dialog.ShowDialog(this) != DialogResult.OK)
+					return null;
+				m_helper.RegisterUndo("Insert " + kind.DisplayName);
+				editor.InsertSelectedObject(kind, index);
+				return item;
 			}
 		}
 		#endregion

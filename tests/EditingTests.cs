@@ -36,7 +36,7 @@ namespace Sequencing.Tests
 			throw new ArgumentException("No node " + name);
 		}
 
-		/// <summary>Inserts an item of the kind at the node as the example's Insert menu does.</summary>
+		/// <summary>Inserts an item of the kind at the node as the example's Insert menu does (here without its dialog).</summary>
 		private static object Insert(SequenceGuiHelper helper, Form form, string label, string at, out Editor editor)
 		{
 			SequenceContentKind kind = SequenceHost.FindSequenceContentKindByLabel(label);

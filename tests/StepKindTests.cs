@@ -14,7 +14,7 @@ using Xunit;
 namespace Sequencing.Tests
 {
 	/// <summary>
-	/// Each kind of step inserted as the example's Insert menu does it (the kind's editor creates
+	/// Each kind of step inserted as the example's Insert menu does it, without its dialog (the kind's editor creates
 	/// and inserts the item), edited through its editor's controls, validated and run; then the
 	/// rules the steps rest on.
 	/// </summary>
@@ -69,7 +69,7 @@ namespace Sequencing.Tests
 			throw new ArgumentException("No kind " + key);
 		}
 
-		/// <summary>Inserts at the node of an item, as the example's Insert menu does.</summary>
+		/// <summary>Inserts at the node of an item, as the example's Insert menu does (here without its dialog).</summary>
 		private object Insert(SequenceGuiHelper helper, string kindKey, object at)
 		{
 			SequenceContentKind kind = Kind(kindKey);
@@ -423,7 +423,11 @@ namespace Sequencing.Tests
 			probe.MethodCall = helper.Host.Definition.Builder.SequenceItem.CreateMethodCallDefinition(
 				typeof(PolicyOverride).FullName, getter, getter.ReturnType);
 			probe.MethodCall.Parameters[0].Text = "@Policy";
+			// One with no file keeps its default name when the next one is named after its file.
+			ExternalSequenceDefinition unnamed = (ExternalSequenceDefinition)InsertAt(helper, "ExternalRoutine", SequenceGuiHelper.Routines);
 			ExternalSequenceDefinition external = (ExternalSequenceDefinition)InsertAt(helper, "ExternalRoutine", SequenceGuiHelper.Routines, file);
+			Assert.Equal("External.ExternalRoutine", unnamed.Name);
+			helper.Host.Definition.Builder.FlowControl.Remove(unnamed.Name);
 
 			Insert(helper, "RoutineCall", Main(helper));
 			Enter("m_routineComboBox", external.Name.Substring("External.".Length));

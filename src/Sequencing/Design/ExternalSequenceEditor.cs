@@ -170,6 +170,9 @@ namespace Agilent.TMFramework.Sequencing.Design
 				strName = "External." + Path.GetFileNameWithoutExtension(strFileName);
 			}
 
+			// Not in the sequence yet: renamed without a parent, so routines already there under
+			// the same default name keep theirs. Adding it sets the parent again.
+			m_externalDefinition.Parent = null;
 			m_externalDefinition.Name = Builder.FindUniqueName(this.Definition.FlowControls, strName);
 			
 			// Add the item
