@@ -107,6 +107,7 @@ namespace Sequencing.Example
 			m_treeView = new TreeView();
 			m_treeView.Dock = DockStyle.Fill;
 			m_treeView.HideSelection = false;
+			m_treeView.ShowNodeToolTips = true;
 			m_treeView.AfterSelect += new TreeViewEventHandler(TreeView_AfterSelect);
 			m_treeView.AfterLabelEdit += new NodeLabelEditEventHandler(TreeView_AfterLabelEdit);
 
@@ -772,6 +773,8 @@ namespace Sequencing.Example
 		{
 			using (TlbImportDialog dialog = new TlbImportDialog())
 			{
+				// Sited on the host, the dialog proposes the sequence's bin folder as destination.
+				dialog.Site = m_helper.Host;
 				dialog.ShowDialog(this);
 			}
 		}

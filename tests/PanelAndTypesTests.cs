@@ -10,6 +10,7 @@ using System.Windows.Forms;
 using Agilent.TMFramework.ComponentModel;
 using Agilent.TMFramework.ComponentModel.LimitCheckers;
 using Agilent.TMFramework.ResultsManagement;
+using Agilent.TMFramework.Sequencing;
 using Agilent.TMFramework.Sequencing.Design;
 using Microsoft.CSharp;
 using Xunit;
@@ -132,6 +133,31 @@ namespace Sequencing.Tests
 				lock (states)
 					Assert.Contains(TmExecutableState.Running, states);
 				Assert.Equal("51", x.Text);
+			}
+		}
+
+		[Fact]
+		public void EachBlockingRunWaitsForItsOwnRunToEnd()
+		{
+			using (SequenceRunManager manager = new SequenceRunManager())
+			{
+				// A sequence whose one step sleeps 300 ms.
+				SequenceHost host = new SequenceHost();
+				Assert.True(host.CreateDefinition("Sleep", "tests", string.Empty, new string[0], string.Empty));
+				SequenceDefinitionBuilder builder = host.Definition.Builder;
+				SequenceItemDefinition sleep = builder.SequenceItem.CreateDerivedSequenceItem(typeof(SequenceItemDefinition), "Sleep", string.Empty,
+					builder.SequenceItem.CreateMethodCallDefinition(typeof(Thread).FullName, typeof(Thread).GetMethod("Sleep", new Type[] { typeof(int) }), null), null);
+				sleep.TypeId = typeof(SequenceItemRuntime).FullName;
+				sleep.MethodCall.Parameters[0].Text = "300";
+				builder.SequenceItem.AddSequenceItem("Main", "Items", sleep);
+				Assert.True(manager.Load(SequenceDefinitionTests.WriteDefinition(host.Definition)));
+				for (int run = 0; run < 2; run++)
+				{
+					System.Diagnostics.Stopwatch watch = System.Diagnostics.Stopwatch.StartNew();
+					manager.Run();
+					Assert.True(watch.ElapsedMilliseconds >= 300, "run " + run + " returned after " + watch.ElapsedMilliseconds + " ms");
+					Assert.Equal(TmExecutableState.Completed, manager.State);
+				}
 			}
 		}
 

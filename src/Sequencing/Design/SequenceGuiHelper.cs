@@ -878,6 +878,13 @@ namespace Agilent.TMFramework.Sequencing.Design
             if (m_nodes != null)
             {
                 m_nodes.Add(node);
+                // The node carries its item's own problems, joined as the editor joins them for
+                // its summary.
+                IValidatable validatable = node.SeqItem as IValidatable;
+                ProblemList problems = (validatable != null) ? validatable.Validate() : null;
+                if (problems != null)
+                    foreach (Problem problem in problems)
+                        node.ProblemDescription = AddProblemDescription(node.ProblemDescription, problem.FullDescription);
                 MarshalByRefObject r = node.SeqItem as MarshalByRefObject;
                 if (r != null)
                 {

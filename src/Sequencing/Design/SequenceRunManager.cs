@@ -148,6 +148,10 @@ namespace Agilent.TMFramework.Sequencing.Design
 			if (m_sequenceHost.Definition == null)
 				return;
 
+			// The last run's end state is cleared first, as BeginRun clears a Terminated one, so
+			// the loop below waits for the end of the run started here.
+			if (State == TmExecutableState.Completed || State == TmExecutableState.Stopped)
+				m_sequenceHost.ClearSequenceRuntime();
 			BeginRun();
 
 			// Any state other than Stopped, Completed or Terminated counts as still running,

@@ -407,15 +407,15 @@ namespace Agilent.TMFramework.Sequencing.Design
 		{
 			string dllName = Path.GetFileNameWithoutExtension(m_dllSourceTextBox.Text);
             // When hosted by a SequenceHost with a definition file, this default is replaced by
-            // that file's directory plus \bin.
-            string defaultAssemblyDestDir = SequenceHost.DefaultAssemblyDir + @"\bin";
+            // that file's directory plus bin.
+            string defaultAssemblyDestDir = Path.Combine(SequenceHost.DefaultAssemblyDir, "bin");
             if (Site != null && Site.Component is SequenceHost)
             {
                 SequenceHost host = Site.Component as SequenceHost;
                 if (host.DefinitionFileName != null &&
                     host.DefinitionFileName.Length > 0)
                 {
-                    defaultAssemblyDestDir = Path.GetDirectoryName(host.DefinitionFileName) + @"\bin";
+                    defaultAssemblyDestDir = Path.Combine(Path.GetDirectoryName(host.DefinitionFileName), "bin");
                 }
             }
             if (!File.Exists(defaultAssemblyDestDir))
@@ -424,7 +424,7 @@ namespace Agilent.TMFramework.Sequencing.Design
                 Directory.CreateDirectory(defaultAssemblyDestDir);
             }
             // For example, source C:\Libs\Foo.dll proposes <dir>\bin\FooNETWrapper.dll.
-            saveDestinationFileDialog.FileName = defaultAssemblyDestDir + @"\" + dllName + "NETWrapper.dll";
+            saveDestinationFileDialog.FileName = Path.Combine(defaultAssemblyDestDir, dllName + "NETWrapper.dll");
 
 			if (saveDestinationFileDialog.ShowDialog() == DialogResult.OK)
 			{

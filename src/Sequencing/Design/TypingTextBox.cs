@@ -954,8 +954,10 @@ namespace Agilent.TMFramework.Sequencing.Design
 				index++;
 		
 			// lastChar is appended so the result is the name as it will read after the pending
-			// keystroke.
-			return this.Text.Substring(index, position-index) + lastChar;
+			// keystroke. In single-reference mode the typed '@' was swallowed, so it is put back
+			// in front of a root name, as every root alternate starts with it.
+			string prefix = (SingleReference && State == TypingState.SelectingRoot) ? "@" : string.Empty;
+			return prefix + this.Text.Substring(index, position-index) + lastChar;
 
 		}
 
