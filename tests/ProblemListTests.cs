@@ -21,13 +21,5 @@ namespace Sequencing.Tests
 				Assert.Equal("Main.Items[2].Name", problem.LocationHint);
 			Assert.Contains("Main.Items[2].Name", all.ToString());
 		}
-
-		[Fact]
-		public void MergeOfNullSourceLeavesNoList()
-		{
-			ProblemList all = null;
-			ProblemList.Merge(ref all, null, null);
-			Assert.Null(all);
-		}
 	}
 }

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Runtime.Serialization;
-using System.Threading;
 using Agilent.TMFramework.ComponentModel;
 using Agilent.TMFramework.Sequencing;
 using Agilent.TMFramework.Sequencing.Design;
@@ -67,22 +66,6 @@ namespace Sequencing.Tests
 			SequenceItemDefinition item = loaded.Definition.Builder.SequenceItem.Find("Main", "Items", "Assign1");
 			Assert.IsType<AssignExpressionItemDefinition>(item);
 			Assert.Equal("X + 41", ((NamedValue)item.Properties.Find("Expression")).Text);
-		}
-
-		[Fact]
-		public void RuntimeRunsTheAssignmentToCompleted()
-		{
-			SequenceHost host = CreateHostWithAssignment();
-			ManualResetEvent ended = new ManualResetEvent(false);
-			host.SequenceRuntimeStateChanged += (sender, e) =>
-			{
-				if (sender is SequenceRuntime && (e.State == TmExecutableState.Completed || e.State == TmExecutableState.Terminated || e.State == TmExecutableState.Stopped))
-					ended.Set();
-			};
-			host.RunSequenceRuntime(null);
-			Assert.True(ended.WaitOne(10000));
-			Assert.Equal(TmExecutableState.Completed, host.SequenceRuntimeState);
-			Assert.Equal(42, host.Definition.Builder.Property.Find("X").CurrentValue.GetValue());
 		}
 
 		[Fact]

@@ -4,7 +4,6 @@ using System.Text;
 using System.Threading;
 using System.Windows.Forms;
 using Agilent.TMFramework.ComponentModel;
-using Agilent.TMFramework.Configuration;
 using Agilent.TMFramework.InstrumentIO;
 using Agilent.TMFramework.ResultsManagement;
 using Agilent.TMFramework.Sequencing;
@@ -392,7 +391,7 @@ namespace Sequencing.Tests
 		}
 
 		[Fact]
-		public void RoutineCallRunsItsRoutineUnderItsPolicyAndExternalRoutineExposesItsVariables()
+		public void RoutineCallRunsItsRoutineAndExternalRoutineExposesItsVariables()
 		{
 			// The external file lies in the sequences folder, where the editor's list finds it by
 			// its name.
@@ -412,17 +411,10 @@ namespace Sequencing.Tests
 
 		private void RunRoutines(string file)
 		{
-			SequenceGuiHelper helper = NewHelper("Y", typeof(int), 5, "Policy", typeof(string), string.Empty);
+			SequenceGuiHelper helper = NewHelper("Y", typeof(int), 5);
 
 			FlowControlDefinition routine = (FlowControlDefinition)InsertAt(helper, "LocalRoutine", SequenceGuiHelper.Routines);
 			Enter("m_policySelector", "Initialization");
-			// A call of the property that tells the policy in force, made as the method-call
-			// editor makes it (it offers methods, not property accessors).
-			SequenceItemDefinition probe = (SequenceItemDefinition)Insert(helper, "Call", routine);
-			MethodInfo getter = typeof(PolicyOverride).GetProperty("CurrentPolicy").GetGetMethod();
-			probe.MethodCall = helper.Host.Definition.Builder.SequenceItem.CreateMethodCallDefinition(
-				typeof(PolicyOverride).FullName, getter, getter.ReturnType);
-			probe.MethodCall.Parameters[0].Text = "@Policy";
 			// One with no file keeps its default name when the next one is named after its file.
 			ExternalSequenceDefinition unnamed = (ExternalSequenceDefinition)InsertAt(helper, "ExternalRoutine", SequenceGuiHelper.Routines);
 			ExternalSequenceDefinition external = (ExternalSequenceDefinition)InsertAt(helper, "ExternalRoutine", SequenceGuiHelper.Routines, file);
@@ -439,7 +431,6 @@ namespace Sequencing.Tests
 
 			Assert.Equal(string.Empty, Problems(helper.Host));
 			RunToCompletion(helper.Host);
-			Assert.Equal("Initialization", Value(helper, "Policy"));
 			Assert.Equal(46, Value(helper, "Y"));
 		}
 

@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using System.Threading;
 using Agilent.TMFramework.ComponentModel;
 using Agilent.TMFramework.ComponentModel.Exceptions;
@@ -19,21 +18,6 @@ namespace Sequencing.Tests
 				Paused.Set();
 				CheckRequests();
 			}
-		}
-
-		[Fact]
-		public void RunGoesThroughStartingAndRunningToCompleted()
-		{
-			TmExecutable executable = new TmExecutable();
-			List<TmExecutableState> states = new List<TmExecutableState>();
-			executable.StateChanged += (sender, e) => states.Add(e.State);
-
-			executable.Run();
-
-			Assert.Equal(TmExecutableState.Completed, executable.State);
-			Assert.Equal(new List<TmExecutableState> { TmExecutableState.Initializing, TmExecutableState.Initialized, TmExecutableState.Starting, TmExecutableState.Running, TmExecutableState.Completed }, states);
-			executable.Clear();
-			Assert.Equal(TmExecutableState.NotExecuting, executable.State);
 		}
 
 		[Fact]

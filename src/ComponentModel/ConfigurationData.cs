@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using System.ComponentModel;
 using System.IO;
 using System.Xml;
 
@@ -52,8 +51,7 @@ namespace Agilent.TMFramework.ComponentModel
 		/// <param name="context">The object that asks (not used to find the data).</param>
 		/// <param name="path">The "/"-separated path.</param>
 		/// <param name="type">The type wanted: IDictionary (or Hashtable) for an element, string for
-		/// an attribute or the text of an element, an XmlNode type for the node itself, or another
-		/// type that converts from the string.</param>
+		/// an attribute or the text of an element.</param>
 		/// <returns>The data, or null when the path leads nowhere or its data is not of that type.</returns>
 		public static object GetData(object context, string path, Type type)
 		{
@@ -63,28 +61,8 @@ namespace Agilent.TMFramework.ComponentModel
 				if (node == null)
 					return null;
 
-				if (typeof(XmlNode).IsAssignableFrom(type))
-					return type.IsInstanceOfType(node) ? node : null;
-
 				object value = ReadValue(node);
-				if (type.IsInstanceOfType(value))
-					return value;
-
-				string text = value as string;
-				if (text == null)
-					return null;
-
-				try
-				{
-					TypeConverter converter = TypeDescriptor.GetConverter(type);
-					if (!converter.CanConvertFrom(typeof(string)))
-						return null;
-					return converter.ConvertFromInvariantString(text);
-				}
-				catch (Exception)
-				{
-					return null;
-				}
+				return type.IsInstanceOfType(value) ? value : null;
 			}
 		}
 

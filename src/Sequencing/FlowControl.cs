@@ -351,12 +351,11 @@ namespace Agilent.TMFramework.Sequencing
 
 		/// <summary>
 		/// Honours the requests before an item: pauses there when the item has a breakpoint or a
-		/// step (in or over) is pending, then <see cref="TmExecutable.CheckRequests"/>.
+		/// step is pending, then <see cref="TmExecutable.CheckRequests"/>.
 		/// </summary>
 		private void WaitBeforeItem(SequenceItem item)
 		{
-			StepKind step = StepRequested;
-			bool stepping = (step == StepKind.StepIn || step == StepKind.StepOver);
+			bool stepping = (StepRequested == StepKind.StepOver);
 
 			m_nextItem = item;
 			try
@@ -395,21 +394,13 @@ namespace Agilent.TMFramework.Sequencing
 		}
 
 		/// <summary>
-		/// Runs one item, handing it a step in; a step over or out stays with this flow control. A
-		/// step request the item (or the flow control it ran) did not use comes back as a step to
-		/// pause before the next item here.
+		/// Runs one item; a step requested here stays with this flow control. A step request the
+		/// item (or the flow control it ran) did not use comes back as a step to pause before the
+		/// next item here.
 		/// </summary>
 		private void RunItem(SequenceItem item)
 		{
-			if (StepRequested == StepKind.StepIn)
-			{
-				item.StepRequested = StepKind.StepIn;
-				StepRequested = StepKind.None;
-			}
-			else
-			{
-				item.StepRequested = StepKind.None;
-			}
+			item.StepRequested = StepKind.None;
 
 			m_currentItem = item;
 			try

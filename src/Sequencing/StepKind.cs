@@ -13,21 +13,8 @@ namespace Agilent.TMFramework.Sequencing
 		None,
 
 		/// <summary>
-		/// Runs into the next item: an item that holds items of its own (a group, loop, branch or
-		/// routine call) pauses before its first item; any other item runs and the run pauses
-		/// before the item after it.
-		/// </summary>
-		StepIn,
-
-		/// <summary>
 		/// Runs the next item as a whole and pauses before the item after it.
 		/// </summary>
-		StepOver,
-
-		/// <summary>
-		/// Runs the rest of the current flow control and pauses before the next item of the flow
-		/// control that called it.
-		/// </summary>
-		StepOut
+		StepOver
 	}
 }

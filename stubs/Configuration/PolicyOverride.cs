@@ -14,11 +14,6 @@ namespace Agilent.TMFramework.Configuration
 	/// </remarks>
 	public class PolicyOverride
 	{
-		/// <summary>
-		/// The policy in force where no override is.
-		/// </summary>
-		public const string DefaultPolicy = "Normal";
-
 		private static readonly string[] s_policies = new string[] { "Normal", "Initialization" };
 
 		[ThreadStatic]
@@ -43,7 +38,7 @@ namespace Agilent.TMFramework.Configuration
 
 			if (apply)
 			{
-				m_previousPolicy = CurrentPolicy;
+				m_previousPolicy = s_currentPolicy;
 				s_currentPolicy = policy;
 				m_applied = true;
 			}
@@ -55,14 +50,6 @@ namespace Agilent.TMFramework.Configuration
 		public static string[] Policies
 		{
 			get { return (string[])s_policies.Clone(); }
-		}
-
-		/// <summary>
-		/// The policy in force on the current thread.
-		/// </summary>
-		public static string CurrentPolicy
-		{
-			get { return (s_currentPolicy == null) ? DefaultPolicy : s_currentPolicy; }
 		}
 
 		/// <summary>

@@ -37,18 +37,6 @@ namespace Agilent.TMFramework.InstrumentIO
 
 		#endregion
 
-		#region properties
-
-		/// <summary>
-		/// The name the session was opened with.
-		/// </summary>
-		public string SessionName
-		{
-			get { return m_sessionName; }
-		}
-
-		#endregion
-
 		#region write
 
 		/// <summary>

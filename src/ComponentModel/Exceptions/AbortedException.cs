@@ -20,22 +20,6 @@ namespace Agilent.TMFramework.ComponentModel.Exceptions
 		}
 
 		/// <summary>
-		/// Construct with a message.
-		/// </summary>
-		public AbortedException(string message)
-			: base(message)
-		{
-		}
-
-		/// <summary>
-		/// Construct with a message and the exception that caused this one.
-		/// </summary>
-		public AbortedException(string message, Exception innerException)
-			: base(message, innerException)
-		{
-		}
-
-		/// <summary>
 		/// Construct from serialized data.
 		/// </summary>
 		protected AbortedException(SerializationInfo info, StreamingContext context)

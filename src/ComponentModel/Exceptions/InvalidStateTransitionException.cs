@@ -21,14 +21,6 @@ namespace Agilent.TMFramework.ComponentModel.Exceptions
 		}
 
 		/// <summary>
-		/// Construct with a message.
-		/// </summary>
-		public InvalidStateTransitionException(string message)
-			: base(message)
-		{
-		}
-
-		/// <summary>
 		/// Construct from serialized data.
 		/// </summary>
 		protected InvalidStateTransitionException(SerializationInfo info, StreamingContext context)

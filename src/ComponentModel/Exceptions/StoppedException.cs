@@ -20,22 +20,6 @@ namespace Agilent.TMFramework.ComponentModel.Exceptions
 		}
 
 		/// <summary>
-		/// Construct with a message.
-		/// </summary>
-		public StoppedException(string message)
-			: base(message)
-		{
-		}
-
-		/// <summary>
-		/// Construct with a message and the exception that caused this one.
-		/// </summary>
-		public StoppedException(string message, Exception innerException)
-			: base(message, innerException)
-		{
-		}
-
-		/// <summary>
 		/// Construct from serialized data.
 		/// </summary>
 		protected StoppedException(SerializationInfo info, StreamingContext context)

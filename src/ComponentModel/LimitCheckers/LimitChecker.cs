@@ -103,19 +103,14 @@ namespace Agilent.TMFramework.ComponentModel.LimitCheckers
 		#region public methods
 
 		/// <summary>
-		/// Prepares the checker once its settings are made: clears the outcome and makes sure the
-		/// settings allow a check. Derived checkers also convert the limits set so far, so a
-		/// limit that does not fit <see cref="CompareType"/> is reported here rather than in
-		/// <see cref="Check"/>.
+		/// Prepares the checker once its settings are made (its caller has set
+		/// <see cref="CompareType"/>): clears the outcome. Derived checkers also convert the
+		/// limits set so far, so a limit that does not fit <see cref="CompareType"/> is reported
+		/// here rather than in <see cref="Check"/>.
 		/// </summary>
-		/// <exception cref="InvalidOperationException">No compare type is set.</exception>
 		public virtual void Assemble()
 		{
 			m_outcome = Outcome.Unspecified;
-			if (m_compareType == null)
-			{
-				throw new InvalidOperationException("The limit checker has no compare type.");
-			}
 		}
 
 		/// <summary>

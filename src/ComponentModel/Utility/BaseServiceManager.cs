@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using System.ComponentModel.Design;
 
 namespace Agilent.TMFramework.ComponentModel.Utility
 {
@@ -12,11 +11,6 @@ namespace Agilent.TMFramework.ComponentModel.Utility
 	{
 		private IServiceProvider m_parent;
 		/// <summary>
-		/// Whether AddService gives the service to the parent instead (when the parent is a
-		/// service container).
-		/// </summary>
-		private bool m_promoteToParent;
-		/// <summary>
 		/// The services added here, by service type.
 		/// </summary>
 		private Hashtable m_services = new Hashtable();
@@ -25,11 +19,10 @@ namespace Agilent.TMFramework.ComponentModel.Utility
 		/// Construct on top of a parent provider.
 		/// </summary>
 		/// <param name="parent">The provider asked for the services this one does not hold; may be null.</param>
-		/// <param name="promoteToParent">True to give the services added to the parent container instead.</param>
+		/// <param name="promoteToParent">False: the services added stay in this manager.</param>
 		public BaseServiceManager(IServiceProvider parent, bool promoteToParent)
 		{
 			m_parent = parent;
-			m_promoteToParent = promoteToParent;
 		}
 
 		/// <summary>
@@ -39,16 +32,6 @@ namespace Agilent.TMFramework.ComponentModel.Utility
 		/// <param name="serviceInstance">The object that gives the service.</param>
 		public void AddService(Type serviceType, object serviceInstance)
 		{
-			if (m_promoteToParent)
-			{
-				IServiceContainer parentContainer = m_parent as IServiceContainer;
-				if (parentContainer != null)
-				{
-					parentContainer.AddService(serviceType, serviceInstance, true);
-					return;
-				}
-			}
-
 			lock (m_services.SyncRoot)
 			{
 				m_services[serviceType] = serviceInstance;

@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 
-
 namespace Agilent.TMFramework.Sequencing.Design
 {
 	/// <summary>

@@ -2,10 +2,10 @@ using System;
 
 namespace Agilent.TMFramework.Sequencing.Design
 {
-	/// <summary>
-	/// Event delegate type used to signal a definition change event.
-	/// </summary>
-	public delegate void DefinitionChangeEventHandler(object sender, DefinitionChangeEventArgs data);
+    /// <summary>
+    /// Event delegate type used to signal a definition change event.
+    /// </summary>
+    public delegate void DefinitionChangeEventHandler(object sender, DefinitionChangeEventArgs data);
 
     /// <summary>
     /// <see cref="EventArgs"/> subclass to support <see cref="Editor.DefinitionChanged"/> event.

@@ -571,12 +571,14 @@ namespace Agilent.TMFramework.Sequencing.Design
                 NamedValueList arguments =
                     items.Builder.SequenceItem.GetArgumentList( currentItem );
                 if ( arguments != null )
-                foreach (NamedValue argument in arguments)
                 {
-                    if ( argument.Kind == TextKind.Reference &&
-                         argument.Text.StartsWith( prefix ) )
+                    foreach (NamedValue argument in arguments)
                     {
-                        UpdateElementValueReference( argument, oldName, newName );
+                        if ( argument.Kind == TextKind.Reference &&
+                             argument.Text.StartsWith( prefix ) )
+                        {
+                            UpdateElementValueReference( argument, oldName, newName );
+                        }
                     }
                 }
 

@@ -1,25 +1,15 @@
-// Stand-in for the instrument I/O library's session configuration: it opens echo sessions by name.
-using System;
+// Stand-in for the instrument I/O library's session configuration; sessions are opened by the
+// DirectIO constructor.
 
 namespace Agilent.TMFramework.InstrumentIO.Configuration
 {
 	/// <summary>
-	/// Opens <see cref="DirectIO"/> sessions by instrument name.
+	/// The session configuration of <see cref="DirectIO"/>.
 	/// </summary>
 	public sealed class DirectIOSessionFactory
 	{
 		private DirectIOSessionFactory()
 		{
-		}
-
-		/// <summary>
-		/// Opens a session with the instrument of the given name.
-		/// </summary>
-		/// <param name="sessionName">The name (address or alias) of the instrument.</param>
-		/// <returns>The open session.</returns>
-		public static DirectIO CreateSession(string sessionName)
-		{
-			return new DirectIO(sessionName);
 		}
 	}
 }
