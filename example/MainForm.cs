@@ -542,7 +542,8 @@ namespace Sequencing.Example
 				buttonPanel.Controls.AddRange(new Control[] { cancel, ok });
 
 				dialog.Text = "Insert " + kind.DisplayName;
-				dialog.ClientSize = new Size(editor.DefaultEditorSize.Width, editor.DefaultEditorSize.Height + buttonPanel.Height);
+				Size editorSize = editor.DefaultEditorSize;
+				dialog.ClientSize = new Size(editorSize.Width, editorSize.Height + buttonPanel.Height);
 				dialog.StartPosition = FormStartPosition.CenterParent;
 				dialog.MinimizeBox = false;
 				dialog.MaximizeBox = false;
