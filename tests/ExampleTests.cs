@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
@@ -131,6 +132,11 @@ namespace Sequencing.Tests
 				Assert.Equal("Create_ADirectIO", create.Name);
 				create.MethodCall.Parameters[1].Text = "echo";
 
+				Insert(form, "Main", "Result &Publish...", dialog =>
+				{
+					Find(dialog, "m_valueComboBox").Text = "@AString";
+					Click(dialog, "OK");
+				});
 				Insert(form, "Main", "&DirectIO Call...", dialog =>
 				{
 					Find(dialog, "DirectIOComboBox").Text = "@ADirectIO";
@@ -144,6 +150,14 @@ namespace Sequencing.Tests
 				host.RunSequenceRuntime(null);
 				Assert.True(ended.WaitOne(10000), host.SequenceRuntimeState.ToString());
 				Assert.Equal("MEAS 4.25", host.Definition.Builder.Property.Find("AString").CurrentValue.GetValue());
+				Application.DoEvents();
+				Assert.StartsWith("Publish ", host.Definition.Builder.FlowControl.Find("Main").ItemLists[0].Items[1].ToString());
+				ListBox results = (ListBox)typeof(MainForm).GetField("m_resultsListBox", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
+				Assert.Contains("/NewSequence/Main/PublishResult = MEAS 4.25 (None)", results.Items.Cast<string>());
+				Assert.NotEqual(Outcome.Fail, host.SequenceRuntimeOutcome);
+
+				Insert(form, "Main", "Result &Check...", dialog => Click(dialog, "OK"));
+				Assert.StartsWith("Limit", host.Definition.Builder.FlowControl.Find("Main").ItemLists[0].Items[0].ToString());
 				form.Close();
 			}
 		}

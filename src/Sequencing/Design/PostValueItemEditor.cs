@@ -21,5 +21,13 @@ namespace Agilent.TMFramework.Sequencing.Design
 			SelectedObject = newObject;
 			return newObject;
 		}
+
+		/// <summary>
+		/// Dialog mode starts a new item as save-only.
+		/// </summary>
+		protected override bool CheckingDefault()
+		{
+			return false;
+		}
 	}
 }
