@@ -295,7 +295,7 @@ namespace Agilent.TMFramework.ComponentModel
 			}
 			// The Count check is made after the push above, so an on-deck checkpoint that was just
 			// added is counted.
-			if ( m_undoStack.Count > 0 )
+			if ( m_undoStack.Count > 0 || e.ChangeOperation == UndoStackOperation.InvalidateAll )
 			{	// Handle the various invalidate operations.
 				if ( e.ChangeOperation == UndoStackOperation.InvalidateAll || e.ChangeOperation == UndoStackOperation.InvalidateUndoStack )
 					this.Invalidate();
