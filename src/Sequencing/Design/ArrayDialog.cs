@@ -871,9 +871,9 @@ namespace Agilent.TMFramework.Sequencing.Design
             int numRows = (int)m_rowsNumericUpDown.Value;
             int numColumns = (int)m_columnsNumericUpDown.Value;
             Array source = m_arraySource as Array;
-            int sourceRows = source.GetUpperBound(0) - source.GetLowerBound(0) + 1;
+            int sourceRows = (source != null) ? (source.GetUpperBound(0) - source.GetLowerBound(0) + 1) : 0;
             int sourceCols = 0;
-            if (source.Rank > 1)
+            if ((source != null) && (source.Rank > 1))
                 sourceCols = source.GetUpperBound(1) - source.GetLowerBound(1) + 1;
             Array newArray = null;
             // no need to do anything if the size is the same
