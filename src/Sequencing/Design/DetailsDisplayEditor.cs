@@ -82,8 +82,8 @@ namespace Agilent.TMFramework.Sequencing.Design
                 if (value == null)
                 {
                     m_item = null;
-                    // Returns before InitializeForm, so the text box keeps the last item's
-                    // details.
+                    // Refreshes the form so the text box shows the placeholders, then returns.
+                    InitializeForm();
                     return;
                 }
                 else if (!(value is SequenceItemDefinition))
