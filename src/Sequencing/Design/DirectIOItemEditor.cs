@@ -473,8 +473,16 @@ namespace Agilent.TMFramework.Sequencing.Design
 
 		private void DirectIOItemEditor_Leave(object sender, System.EventArgs e)
 		{
-			// The command text is written back on every leave, whatever its state.
-			m_command.SetValue( CommandTextBox.Text );
+			// The command text is written back on every leave; text that can't be evaluated
+			// keeps the previous value and shows the error icon.
+			try
+			{
+				m_command.SetValue( CommandTextBox.Text );
+			}
+			catch ( Exception ex )
+			{
+				SetError( CommandTextBox, ex );
+			}
 			// The response type is recorded only when saving is on and the host chain is present.
 			// A name that resolves to no type leaves the old type id as it is.
 			if ( SaveResponseCheckBox.Checked && Host != null && Host.Definition != null && Host.Definition.Builder != null )
