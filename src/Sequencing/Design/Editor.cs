@@ -1058,7 +1058,7 @@ namespace Agilent.TMFramework.Sequencing.Design
 			{
 				//make the textbox readonly if our Definition is null or the comment.Length is 0
 				// so that doing a mouse-up to select all doesn't occur on a null or empty string
-				if (this.SelectedObject == null || !(this.SelectedObject is Definition) || this.SelectedObject != null && ((Definition)this.SelectedObject).Comment.Length == 0)
+				if (this.SelectedObject == null || !(this.SelectedObject is Definition) || this.SelectedObject != null && (((Definition)this.SelectedObject).Comment == null || ((Definition)this.SelectedObject).Comment.Length == 0))
 					m_commentTextBox.ReadOnly = true;
 				return;
 			}
