@@ -64,6 +64,7 @@ namespace Agilent.TMFramework.Sequencing.Design
                     try
                     {
                         ev.SetValue(SequenceSerializer.ParsePrimitive((string)value));
+                        return ev;
                     }
                     catch (Exception x)
                     {
@@ -71,9 +72,7 @@ namespace Agilent.TMFramework.Sequencing.Design
                     }
                 }
             }
-			// This is reached when there is no element value or the input is not a string, and
-			// also after a successful primitive fallback, so that path returns null instead of the
-			// element.
+			// This is reached when there is no element value or the input is not a string.
 			return null;
 		}
 		/// <summary>
