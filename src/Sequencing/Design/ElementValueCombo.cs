@@ -297,7 +297,8 @@ public class ElementValueCombo : System.Windows.Forms.UserControl
 
 			if (m_allowTypeChanges && ElementValue.IsReference(text))
 			{
-				Type dataType = m_elementValue.Builder.FindReferenceType(m_elementValue, text);
+				SequenceDefinitionBuilder builder = GetBuilder();
+				Type dataType = builder != null ? builder.FindReferenceType(m_elementValue, text) : null;
 				if (dataType != null && dataType.FullName != m_elementValue.TypeId)
 				{
 					// Set around the type change so DefinitionChangedEventHandler ignores the
