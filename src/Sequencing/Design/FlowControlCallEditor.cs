@@ -291,9 +291,15 @@ namespace Agilent.TMFramework.Sequencing.Design
 
 		private void RefreshProperties()
 		{
-			// A null list leaves the grid showing the previous item's parameters.
+			// A null list clears the grid and disables it.
 			if(m_flowItem.Properties == null)
+			{
+				m_propertyGrid.SelectedObject = null;
+				m_propertyGrid.ViewBackColor = SystemColors.Control;
+				m_propertyGrid.Enabled = false;
+				m_propertyGrid.Refresh();
 				return;
+			}
 
 			m_propertyGrid.SelectedObject = (object)m_flowItem.Properties;
 			// With no parameters the grid stays grey and disabled even when editing is allowed.
