@@ -285,10 +285,9 @@ namespace Agilent.TMFramework.Sequencing.Design
 			if (serializer.Contains(s_reportingName))
 				this.m_reportingName = serializer.GetString(s_reportingName);
 
-			// The array grows by one slot for each extra list read. A definition with no saved
-			// lists still ends up with one null slot, and Validate then calls Validate on that
-			// null entry.
-			int capacity = 1;
+			// The array grows by one slot for each list read. A definition with no saved
+			// lists ends up with an empty array.
+			int capacity = 0;
 			int index = 0;
 			this.m_itemLists = new NamedItemList[capacity];
 
