@@ -264,7 +264,7 @@ namespace Agilent.TMFramework.Sequencing.Design
 			{
 				// Checking the '.' at index Name.Length stops a name that is only a prefix, such
 				// as "Loop2.x" when matching "Loop", from counting as a match.
-				if (propertyi.Access == Access.Public && propertyi.Name.StartsWith(flowcontrol.Name) && propertyi.Name[flowcontrol.Name.Length] == '.')
+				if (propertyi.Access == Access.Public && propertyi.Name.StartsWith(flowcontrol.Name) && propertyi.Name.Length > flowcontrol.Name.Length && propertyi.Name[flowcontrol.Name.Length] == '.')
 				{
 					string overridename = propertyi.Name.Remove(0, flowcontrol.Name.Length + 1);
 
@@ -298,7 +298,7 @@ namespace Agilent.TMFramework.Sequencing.Design
 
 				foreach(PropertyDefinition sequenceproperty in sequence.Properties)
 				{
-					if ( sequenceproperty.Access == Access.Public && sequenceproperty.Name.StartsWith(flowcontrol.Name) && sequenceproperty.Name[flowcontrol.Name.Length] == '.')
+					if ( sequenceproperty.Access == Access.Public && sequenceproperty.Name.StartsWith(flowcontrol.Name) && sequenceproperty.Name.Length > flowcontrol.Name.Length && sequenceproperty.Name[flowcontrol.Name.Length] == '.')
 					{
 						string overridename = sequenceproperty.Name.Remove(0,flowcontrol.Name.Length + 1);
 					
