@@ -143,13 +143,13 @@ namespace Agilent.TMFramework.Sequencing.Design
 							break;
 						case TwoSidedComparisonType.OutsideExclusive:
 							// Outside cases print two clauses joined by "or", repeating the
-							// measured value; OutsideExclusive gives "1 > V or V >= 9".
-							summary = lowerOrSingleLimitText + " > "
+							// measured value; OutsideExclusive gives "1 >= V or V >= 9".
+							summary = lowerOrSingleLimitText + " >= "
 								+ measuredValueText + " or " + measuredValueText
 								+ " >= " + upperLimitText;
 							break;
 						case TwoSidedComparisonType.OutsideLowerInclusive:
-							summary = lowerOrSingleLimitText + " >= " + measuredValueText
+							summary = lowerOrSingleLimitText + " > " + measuredValueText
 								+ " or " + measuredValueText + " >= " + upperLimitText;
 							break;
 						case TwoSidedComparisonType.OutsideInclusive:
