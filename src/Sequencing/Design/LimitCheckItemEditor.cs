@@ -1521,9 +1521,12 @@ namespace Agilent.TMFramework.Sequencing.Design
 				return;
 
 			// Choosing s_noUnits blanks an existing override instead of removing it.
-			if ( ( m_unitsComboBox.Text == s_noUnits ) && ( m_reportUnits != null ) )
+			if ( m_unitsComboBox.Text == s_noUnits )
 			{
-				m_reportUnits.Text = String.Empty;
+				if ( m_reportUnits != null )
+				{
+					m_reportUnits.Text = String.Empty;
+				}
 				return;
 			}
 
