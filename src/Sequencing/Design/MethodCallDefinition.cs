@@ -477,6 +477,7 @@ namespace Agilent.TMFramework.Sequencing.Design
 					Type[] interfaces = type.GetInterfaces();
 					foreach (Type t in interfaces)
 					{
+						parentType = t;
 						methodInfo = t.GetMethod(methodName);
 						if (methodInfo != null)
 						{
