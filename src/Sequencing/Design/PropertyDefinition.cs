@@ -349,10 +349,13 @@ namespace Agilent.TMFramework.Sequencing.Design
 			base.DeserializeData(serializer);
 
 			this.m_defaultValue = (ElementValue)serializer.GetValue(PropertyDefinition.s_defaultValueName, typeof(Agilent.TMFramework.Sequencing.Design.ElementValue));
-			// This assumes the saved data always contains a default value entry. The loaded value
+			// A missing default value entry leaves the field null. The loaded value
 			// is not registered for change monitoring the way the DefaultValue setter registers
 			// it.
-			this.m_defaultValue.Parent = this;
+			if (this.m_defaultValue != null)
+			{
+				this.m_defaultValue.Parent = this;
+			}
 			
 			if (serializer.Contains(PropertyDefinition.s_accessName))
 			{
