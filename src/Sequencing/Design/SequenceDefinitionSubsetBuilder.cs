@@ -478,9 +478,10 @@ namespace Agilent.TMFramework.Sequencing.Design
 					// then all the sequence items must be copied...
 					if (existing == null)
 					{
-						// The newly created declaration is never added to the root, so items
-						// merged into it stay outside the root definition.
+						// The newly created declaration is added to the root, so items
+						// merged into it become part of the root definition.
 						existing = m_root.Builder.FlowControl.Create(flowcontrol.Name, flowcontrol.TypeId, flowcontrol.Use);
+						m_root.Builder.FlowControl.Add(existing);
 					}
 					
 					SequenceItemDefinition copy;
