@@ -149,6 +149,10 @@ namespace Agilent.TMFramework.Sequencing.Design
 				// here.
 				throw new ArgumentException(ParseErrorMessage("Expected constant, identifier, or expression"));
 			}
+			if (m_tokenizer.CurrentToken != null)
+			{
+				throw new ArgumentException(ParseErrorMessage("Unexpected token after end of expression."));
+			}
 			BuildIdentifiersList();
 		}
 
