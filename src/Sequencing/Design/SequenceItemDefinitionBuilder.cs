@@ -261,9 +261,14 @@ namespace Agilent.TMFramework.Sequencing.Design
 
                 object value = null;
 
+                if (pInfo.GetIndexParameters().Length > 0)
+                {
+                    continue;
+                }
+
                 if (pInfo.CanRead)
                 {
-                    // Indexed properties would throw here, since no index arguments are passed.
+                    // Indexed properties are skipped above, so no index arguments are needed.
                     value = pInfo.GetValue(instance, null);
                 }
 
