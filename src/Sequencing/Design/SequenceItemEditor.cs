@@ -433,6 +433,7 @@ namespace Agilent.TMFramework.Sequencing.Design
 			base.OnReadOnlyChanged();
 			m_methodComboBox.Enabled = !ReadOnly;
 			m_objectComboBox.Enabled = !ReadOnly;
+			m_typeComboBox.Enabled = !ReadOnly;
 			m_propertyGrid.Enabled = !ReadOnly;
 			m_propertyGrid.Invalidate();
 			SetViewBackColor();
@@ -791,7 +792,10 @@ namespace Agilent.TMFramework.Sequencing.Design
 			{
 				m_interfaceTypeId = String.Empty;
 				m_objectAlternate = null;
-				m_seqItem.MethodCall = null;
+				if( !m_loadingItem ) 
+				{
+					m_seqItem.MethodCall = null;
+				}
 				FillMethodComboBoxDropDown();
 				return;
 			}
