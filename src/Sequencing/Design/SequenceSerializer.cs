@@ -472,7 +472,7 @@ namespace Agilent.TMFramework.Sequencing.Design
 		#pragma warning disable 1591
 		public void AddValue(string name, object value, bool asAttribute)
 		{			
-			AddValue(name,value,asAttribute,value.GetType());
+			AddValue(name,value,asAttribute,value == null ? typeof(object) : value.GetType());
 		}
 
 		public void AddValue(string name, object value, bool asAttribute, Type type)
@@ -862,9 +862,9 @@ namespace Agilent.TMFramework.Sequencing.Design
 			//
 			if (m_xmlReader.NodeType == XmlNodeType.Attribute)
 				m_xmlReader.MoveToElement();
-			else if (m_xmlReader.NodeType == XmlNodeType.EndElement && m_xmlReader.Name == name)
+			else if (m_xmlReader.NodeType == XmlNodeType.EndElement && m_xmlReader.Name == qualifiedName)
 				this.AdvanceToNextElement();
-			else if (workingIsEmpty && m_xmlReader.Name == name && !(workingValue is Definition))
+			else if (workingIsEmpty && m_xmlReader.Name == qualifiedName && !(workingValue is Definition))
 				this.AdvanceToNextElement();
 
 			return workingValue;
@@ -1441,7 +1441,7 @@ namespace Agilent.TMFramework.Sequencing.Design
 			primitiveMatch = s_realRegex.Match(expression);
 			if (primitiveMatch.Success)
 			{
-				double realNumber = Convert.ToDouble(primitiveMatch.Groups["search"].Value);
+				double realNumber = Convert.ToDouble(primitiveMatch.Groups["search"].Value, System.Globalization.CultureInfo.InvariantCulture);
 				if (realNumber >= (double)Single.MinValue &&
 					realNumber <= (double)Single.MaxValue)
 					return (float)realNumber;
