@@ -284,6 +284,7 @@ namespace Agilent.TMFramework.Sequencing.Design
 			if(m_sequenceRuntime.IsExecuting() == false) {
 				this.DialogResult = System.Windows.Forms.DialogResult.OK;
 				CloseForm();
+				return;
 			}
 
 			// Keep the progress bar moving until the sequence is actually done
@@ -362,6 +363,7 @@ namespace Agilent.TMFramework.Sequencing.Design
 			if(m_sequenceRuntime.IsExecuting() == false) {
 				this.DialogResult = System.Windows.Forms.DialogResult.OK;
 				CloseForm();
+				return;
 			}
 
 			// Call the sequence stop
