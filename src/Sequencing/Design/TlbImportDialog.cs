@@ -503,14 +503,19 @@ namespace Agilent.TMFramework.Sequencing.Design
 					process.StartInfo.FileName = m_tlbImpFileName;
 					process.Start();
 
+					// Both streams are read while the process runs, stderr on a second thread.
+					StreamDrainer errorDrainer = new StreamDrainer(process.StandardError);
+					System.Threading.Thread errorThread =
+						new System.Threading.Thread(new System.Threading.ThreadStart(errorDrainer.Run));
+					errorThread.Start();
+					string successString = process.StandardOutput.ReadToEnd();
+					errorThread.Join();
+					string errorString = errorDrainer.Text;
+
 					while (!process.HasExited)
 					{
 						System.Threading.Thread.Sleep(5);
 					}
-
-					// Both streams are read only after the process has exited.
-					string errorString = process.StandardError.ReadToEnd();
-					string successString = process.StandardOutput.ReadToEnd();
 				
 					// On failure only stderr is shown. The finally block removes any partial temp
 					// file.
@@ -578,6 +583,22 @@ namespace Agilent.TMFramework.Sequencing.Design
 				
 				// Every exception is caught above, so the cursor is reset on all paths.
 				Cursor = Cursors.Default;
+			}
+		}
+
+		private class StreamDrainer
+		{
+			private StreamReader m_reader;
+			public string Text = string.Empty;
+
+			public StreamDrainer(StreamReader reader)
+			{
+				m_reader = reader;
+			}
+
+			public void Run()
+			{
+				Text = m_reader.ReadToEnd();
 			}
 		}
 
