@@ -61,10 +61,10 @@ namespace Agilent.TMFramework.Sequencing.Design
         /// </summary>
         private Regex m_ExponentGroup = new Regex(@"\G([eE][0-9]+|[eE][\+\-][0-9]+)", RegexOptions.Compiled);
         /// <summary>
-        /// The closing quote must not follow a backslash, so \" stays inside the string. The first
-        /// alternative matches the empty string "".
+        /// A backslash escapes the next character, so \" stays inside the string and an escaped
+        /// backslash may end it. The empty string "" also matches.
         /// </summary>
-        private Regex m_StringGroup = new Regex(@"\G""(.{0}|.*?[^\\])""", RegexOptions.Compiled);
+        private Regex m_StringGroup = new Regex(@"\G""((?:\\.|[^""\\\n])*)""", RegexOptions.Compiled);
         /// <summary>
         /// These keyword patterns are anchored at both ends and test only the whole identifier
         /// text. Only the first letter may vary in case, so "AND" or "TRUE" stays a plain
