@@ -636,12 +636,12 @@ namespace Agilent.TMFramework.Sequencing.Design {
 				return null;
 			}
 
-			if( node.Parent == null ) {
-				return null;
+			if( node.NextNode != null ) {
+				return node.NextNode;
 			}
 
-			if( node.Parent.NextNode != null ) {
-				return node.Parent.NextNode;
+			if( node.Parent == null ) {
+				return null;
 			}
 
 			return getParentSibling( node.Parent );
