@@ -609,6 +609,8 @@ namespace Agilent.TMFramework.Sequencing.Design
 		{
 			string rootReference = GetRootReference(this.SelectionStart + this.SelectionLength);
 			int startPos = this.SelectionStart;
+			// A start saved by an earlier list that closed without an insert is dropped.
+			this.m_referenceStart = -1;
 
 			if (SingleReference)
 				startPos = 0;
@@ -639,7 +641,7 @@ namespace Agilent.TMFramework.Sequencing.Design
 					InsertText(".");
 					// Saved start is just past the inserted '.', so the chosen child name follows
 					// it.
-					startPos = this.SelectionStart + 1;
+					startPos = this.SelectionStart;
 				}
 				this.m_referenceStart = startPos;
 				State = TypingState.SelectingChild;
@@ -780,7 +782,10 @@ namespace Agilent.TMFramework.Sequencing.Design
 
 			// is the last char a period? (and backup past it if it is)
 			if (this.Text[index] == '.')
+			{
 				index--;
+				position--;
+			}
 
 			// find native type reference
 			while (index >= 0 && IsFullNameChar(this.Text[index]))
