@@ -119,6 +119,8 @@ namespace Agilent.TMFramework.Sequencing.Design
 						// When the type id is empty, it is taken from the referenced definition,
 						// if one is found.
 						TypeId = reference.TypeId;
+						m_kind = TextKind.Reference;
+						m_value = name;
 					}
 				}
 			}
@@ -546,6 +548,8 @@ namespace Agilent.TMFramework.Sequencing.Design
 			{
 				// fill in the TypeId if it does not exist
 				TypeId = value.GetType().FullName;
+				m_kind = theKind;
+				m_value = value;
 			}
 
 			RaiseDefinitionChangeEvent();
