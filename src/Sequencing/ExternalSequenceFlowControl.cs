@@ -90,6 +90,7 @@ namespace Agilent.TMFramework.Sequencing
                     m_definitionFileName != null && m_definitionFileName.Length > 0 )
                 {
                     m_flowControlDefinition = new ExternalSequenceDefinition();
+                    m_flowControlDefinition.DefinitionChanged += new DefinitionChangeEventHandler( OnFlowControlDefinitionChanged );
                     // Throws if the file cannot be loaded, so the assembly loading below is
                     // skipped in that case.
                     m_flowControlDefinition.FileName = m_definitionFileName;
