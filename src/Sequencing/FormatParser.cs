@@ -144,12 +144,13 @@ namespace Agilent.TMFramework.Sequencing
 				return itemEnd;
 			}
 
-			// The search for "," and ":" ends one character before the closing brace. A comma
-			// takes precedence over a colon.
+			// The search for "," and ":" ends one character before the closing brace. Whichever
+			// separator comes first ends the element name.
 			int iSplit = formatString.IndexOf(s_alignmentSeparator, itemStartIndex,itemEnd - itemStartIndex - 1);
-			if (iSplit < 0)
+			int iFormat = formatString.IndexOf(s_formatSeparator, itemStartIndex, itemEnd - itemStartIndex - 1);
+			if (iSplit < 0 || (iFormat >= 0 && iFormat < iSplit))
 			{
-				iSplit = formatString.IndexOf(s_formatSeparator, itemStartIndex, itemEnd - itemStartIndex - 1);		
+				iSplit = iFormat;
 			}
 			// iSplit is always greater than the opening brace index when found, so testing for > 0
 			// works as a found test.
