@@ -465,7 +465,7 @@ namespace Agilent.TMFramework.Sequencing
 						// While building, currentParent may be null, as with a sequence property
 						// value that is null; these intermediate values are only used to find
 						// descriptor properties and are recomputed on access.
-						currentParent = curProp.GetValue(currentParent, null);
+						currentParent = (currentParent == null) ? null : curProp.GetValue(currentParent, null);
 						startObjectType = curProp.PropertyType;
 					}
 				}
