@@ -753,7 +753,7 @@ namespace Agilent.TMFramework.Sequencing
 
                     // there are cases in which edits leave the TypeId blank if the type is still under
                     // construction.  in this case fix it here.
-                    if ( returnDef.TypeId == null || returnDef.TypeId.Length == 0 )
+                    if ( m_returnAccessor != null && ( returnDef.TypeId == null || returnDef.TypeId.Length == 0 ) )
                         {
                         // When entry 0 is a literal, m_returnAccessor stays null here, so a blank
                         // TypeId is repaired only for references.
