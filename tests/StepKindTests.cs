@@ -228,14 +228,17 @@ namespace Sequencing.Tests
 		[Fact]
 		public void AssignmentsComputeArithmeticComparisonAndUnaryExpressions()
 		{
-			SequenceGuiHelper helper = NewHelper("X", typeof(int), 3, "B", typeof(bool), false);
+			SequenceGuiHelper helper = NewHelper("X", typeof(int), 3, "B", typeof(bool), false, "P", typeof(string), string.Empty);
 			object first = InsertAssignment(helper, Main(helper), "@X", "-(X * 2) + 1");
 			InsertAssignment(helper, first, "@B", "X < 0 && !B");
+			// A string literal may end in an escaped backslash.
+			InsertAssignment(helper, first, "@P", "\"C:\\\\dir\\\\\"");
 
 			Assert.Equal(string.Empty, Problems(helper.Host));
 			RunToCompletion(helper.Host);
 			Assert.Equal(-5, Value(helper, "X"));
 			Assert.Equal(true, Value(helper, "B"));
+			Assert.Equal(@"C:\dir\", Value(helper, "P"));
 		}
 
 		[Fact]
@@ -248,6 +251,10 @@ namespace Sequencing.Tests
 			Assert.Equal(TmExecutableState.Terminated, Run(helper.Host));
 			Assert.Equal(Outcome.Error, helper.Host.SequenceRuntimeOutcome);
 			Assert.Equal(3, Value(helper, "X"));
+
+			// A token left over after a whole expression is an error, not dropped.
+			Enter("ExpressionTextBox", "X + 1)");
+			Assert.Contains("Expression error", Problems(helper.Host));
 		}
 
 		[Fact]
@@ -523,6 +530,9 @@ namespace Sequencing.Tests
 			string[] names;
 			Assert.Equal("MEAS {0} {1:F2},{2,5}", FormatParser.ConvertEnhancedFormat("MEAS {V} {V:F2},{W,5}", out names));
 			Assert.Equal(new string[] { "V", "V", "W" }, names);
+			// A comma inside the format belongs to the format.
+			Assert.Equal("{0:#,##0}", FormatParser.ConvertEnhancedFormat("{N:#,##0}", out names));
+			Assert.Equal(new string[] { "N" }, names);
 			Assert.Equal("*IDN?", FormatParser.ConvertEnhancedFormat("*IDN?", out names));
 			Assert.Empty(names);
 			Assert.Throws<ArgumentException>(() => FormatParser.ConvertEnhancedFormat("VOLT {V", out names));
