@@ -38,7 +38,7 @@ namespace Agilent.TMFramework.Sequencing
 		public SequenceRuntime(IContainer container) : base (container)
 		{
 			m_runPolicy = String.Empty;
-			// force rebuild of the properties (since we overrode the method with this type) -- see Issue 259
+			// force rebuild of the properties (since we overrode the method with this type)
 			InitializeProperties();
 		}		
 
@@ -46,7 +46,7 @@ namespace Agilent.TMFramework.Sequencing
 		public SequenceRuntime() 
 		{
 			m_runPolicy = String.Empty;
-			// force rebuild of the properties (since we overrode the method with this type) -- see Issue 259
+			// force rebuild of the properties (since we overrode the method with this type)
 			InitializeProperties();
 		}
 
