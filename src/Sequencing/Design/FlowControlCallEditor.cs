@@ -291,16 +291,7 @@ namespace Agilent.TMFramework.Sequencing.Design
 
 		private void RefreshProperties()
 		{
-			// A null list clears the grid and disables it.
-			if(m_flowItem.Properties == null)
-			{
-				m_propertyGrid.SelectedObject = null;
-				m_propertyGrid.ViewBackColor = SystemColors.Control;
-				m_propertyGrid.Enabled = false;
-				m_propertyGrid.Refresh();
-				return;
-			}
-
+			// A null list clears the grid and, as an empty one, leaves it grey and disabled.
 			m_propertyGrid.SelectedObject = (object)m_flowItem.Properties;
 			// With no parameters the grid stays grey and disabled even when editing is allowed.
 			if(m_flowItem.Properties != null && m_flowItem.Properties.Count > 0)
