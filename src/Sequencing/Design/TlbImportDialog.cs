@@ -503,14 +503,10 @@ namespace Agilent.TMFramework.Sequencing.Design
 					process.StartInfo.FileName = m_tlbImpFileName;
 					process.Start();
 
-					// Both streams are read while the process runs, stderr on a second thread.
-					StreamDrainer errorDrainer = new StreamDrainer(process.StandardError);
-					System.Threading.Thread errorThread =
-						new System.Threading.Thread(new System.Threading.ThreadStart(errorDrainer.Run));
-					errorThread.Start();
+					// Both streams are read while the process runs, stderr asynchronously.
+					System.Threading.Tasks.Task<string> errorRead = process.StandardError.ReadToEndAsync();
 					string successString = process.StandardOutput.ReadToEnd();
-					errorThread.Join();
-					string errorString = errorDrainer.Text;
+					string errorString = errorRead.Result;
 
 					while (!process.HasExited)
 					{
@@ -583,22 +579,6 @@ namespace Agilent.TMFramework.Sequencing.Design
 				
 				// Every exception is caught above, so the cursor is reset on all paths.
 				Cursor = Cursors.Default;
-			}
-		}
-
-		private class StreamDrainer
-		{
-			private StreamReader m_reader;
-			public string Text = string.Empty;
-
-			public StreamDrainer(StreamReader reader)
-			{
-				m_reader = reader;
-			}
-
-			public void Run()
-			{
-				Text = m_reader.ReadToEnd();
 			}
 		}
 
