@@ -180,12 +180,13 @@ namespace Sequencing.Tests
 		public void AbortThroughTheDialogEndsTerminatedAndRefreshMakesItReadyToRunAgain()
 		{
 			SequenceHost host = CreateHostWithCheck();
-			// The check runs on until the abort is asked for: a step that does not heed a stop.
+			// The check runs on until the abort is asked for: a step that does not heed a stop. It waits
+			// on the runtime thread, so it pumps no messages.
 			bool hold = true;
 			host.SequenceRuntimeChildStateChanged += delegate(object sender, TmExecutableChildStateChangeEventArgs e)
 			{
 				if (hold && ((ITmComponent)e.ChildObject).Locator == "/Test/Main/Check1" && e.State == TmExecutableState.Running)
-					WaitFor(delegate { return host.SequenceRuntimeState == TmExecutableState.Aborting; });
+					SpinWait.SpinUntil(delegate { return host.SequenceRuntimeState == TmExecutableState.Aborting; }, 10000);
 			};
 			System.Windows.Forms.Timer clicker = new System.Windows.Forms.Timer();
 			clicker.Interval = 50;
@@ -235,11 +236,12 @@ namespace Sequencing.Tests
 
 				host.RemoveResultsListener(listener);
 				host.RunSequenceRuntime(null);
-				Assert.True(WaitFor(delegate { return Ended(host) && host.Application.Runtime.RunCount == 2; }));
+				// The count comes first: until the new run starts, the state is still the last run's end.
+				Assert.True(WaitFor(delegate { return host.Application.Runtime.RunCount == 2 && Ended(host); }));
 				host.AddResultsListener(listener);
 				host.ClearResultsListeners();
 				host.RunSequenceRuntime(null);
-				Assert.True(WaitFor(delegate { return Ended(host) && host.Application.Runtime.RunCount == 3; }));
+				Assert.True(WaitFor(delegate { return host.Application.Runtime.RunCount == 3 && Ended(host); }));
 				Assert.Single(listener.Received);
 			}
 			finally
