@@ -68,6 +68,39 @@ namespace Sequencing.Tests
 			Assert.Equal("X + 41", ((NamedValue)item.Properties.Find("Expression")).Text);
 		}
 
+		[Serializable]
+		public struct Reading
+		{
+			public double Volts;
+		}
+
+		[Serializable]
+		public class OtherReading
+		{
+			public double Volts;
+			internal static bool s_read;
+			[OnDeserialized]
+			private void Read(StreamingContext context) { s_read = true; }
+		}
+
+		[Fact]
+		public void SavedValueOfASerializableTypeReadsBackAsThatTypeAlone()
+		{
+			SequenceHost host = CreateHostWithAssignment();
+			Reading reading = new Reading();
+			reading.Volts = 1.5;
+			host.Definition.Builder.Property.Add("R", typeof(Reading).AssemblyQualifiedName, reading, Access.Public);
+			string fileName = WriteDefinition(host.Definition);
+			SequenceHost loaded = new SequenceHost();
+			Assert.True(loaded.LoadDefinition(fileName));
+			Assert.Equal(reading, loaded.Definition.Builder.Property.Find("R").DefaultValue.GetValue());
+
+			// The saved text names another type than the variable's: it is not read.
+			File.WriteAllText(fileName, File.ReadAllText(fileName).Replace("_x002B_Reading", "_x002B_OtherReading"));
+			Assert.Throws<SerializationException>(delegate { new SequenceHost().LoadDefinition(fileName); });
+			Assert.False(OtherReading.s_read);
+		}
+
 		[Fact]
 		public void RuntimeRefusesToRunAnEditedDefinitionUntilItIsAssembledAgain()
 		{

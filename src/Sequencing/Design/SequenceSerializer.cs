@@ -800,7 +800,7 @@ namespace Agilent.TMFramework.Sequencing.Design
 						//
 						if ( workingValue == null )
 						{
-							object soapValue = GetSoapValue(name,m_xmlReader.ReadString());
+							object soapValue = GetSoapValue(name,type,m_xmlReader.ReadString());
 
 							//
 							// convert the soap value to the type
@@ -949,9 +949,10 @@ namespace Agilent.TMFramework.Sequencing.Design
 		/// Deserializes a soap xml element and returns the associate object.
 		/// </summary>
 		/// <param name="name">Name used for error reporting</param>
+		/// <param name="type">The declared type, which limits the types the text may hold</param>
 		/// <param name="stringValue">Text to deserialize</param>
 		/// <returns>The associated object</returns>
-		private object GetSoapValue(string name, string stringValue)
+		private object GetSoapValue(string name, Type type, string stringValue)
 		{
 			object soapValue = null;
 			
@@ -959,6 +960,7 @@ namespace Agilent.TMFramework.Sequencing.Design
 			// prepare for soap deserialization
 			//
 			SoapFormatter deserializer = new SoapFormatter();
+			deserializer.Binder = new DeclaredTypeBinder(type);
 				
 			using (MemoryStream memoryStream = new MemoryStream(Encoding.UTF8.GetBytes(stringValue)))
 			{

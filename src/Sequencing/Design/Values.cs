@@ -400,6 +400,7 @@ namespace Agilent.TMFramework.Sequencing.Design
 				case TextKind.XMLSerial:
 				{
 					SoapFormatter formatter = new SoapFormatter();
+					formatter.Binder = new DeclaredTypeBinder(newType);
 
 					using(MemoryStream stream = new MemoryStream(Encoding.UTF8.GetBytes(literalString)))
 					{
