@@ -37,6 +37,12 @@ namespace Sequencing.Tests
 			undo.Redo();
 			Assert.Equal("Initialization", definition.RunPolicy);
 			Assert.NotNull(definition.Builder.Property.Find("X"));
+
+			// A change made after an undo, with no checkpoint of its own, still ends the redo.
+			undo.Undo();
+			Assert.True(undo.CanRedo);
+			definition.Builder.Property.Add("Y", typeof(int).FullName, 1, Access.Public);
+			Assert.False(undo.CanRedo);
 		}
 
 		[Fact]

@@ -99,11 +99,11 @@ namespace Agilent.TMFramework.ComponentModel
           m_undoStack.Push(m_onDeckCheckpointAction);
 
           m_onDeckCheckpointAction = null;
-
-          // Now that we're tracking a new undoable operation, we don't want there
-          // to be any chace for a redo to occur.
-          InvalidateRedoStack();
         }
+
+        // Now that we're tracking a new undoable operation, we don't want there
+        // to be any chace for a redo to occur.
+        InvalidateRedoStack();
 
         // Save this action
         m_undoStack.Push(action);
