@@ -272,7 +272,6 @@ namespace Agilent.TMFramework.Sequencing.Design
                 {
                     case TmExecutableState.Initializing:
                     case TmExecutableState.Running:
-                    case TmExecutableState.Idle:
                     case TmExecutableState.Pausing:
                     case TmExecutableState.Paused:
                     case TmExecutableState.Stopping:
