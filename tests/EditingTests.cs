@@ -409,6 +409,27 @@ namespace Sequencing.Tests
 		}
 
 		[Fact]
+		public void ReferencesOfferedToANewStepStopAtItsProposedPreviousItemThoughThatHasNoArguments()
+		{
+			SequenceDefinitionBuilder builder = CreateHelper().Host.Definition.Builder;
+			string assignment = typeof(Agilent.TMFramework.Sequencing.AssignExpressionItemRuntime).FullName;
+			builder.SequenceItem.AddSequenceItem("Main", "Items", builder.SequenceItem.CreateDerivedSequenceItem(
+				typeof(AssignExpressionItemDefinition), "Before", string.Empty, null, builder.SequenceItem.BuildDefaultOverrides(assignment)));
+			SequenceItemDefinition group = builder.SequenceItem.CreateDerivedSequenceItem(typeof(FlowControlItemDefinition), "Group1", string.Empty, null, null);
+			builder.SequenceItem.AddSequenceItem("Main", "Items", group);
+			builder.SequenceItem.AddSequenceItem("Main", "Items", builder.SequenceItem.CreateDerivedSequenceItem(
+				typeof(AssignExpressionItemDefinition), "After", string.Empty, null, builder.SequenceItem.BuildDefaultOverrides(assignment)));
+
+			SequenceItemDefinition step = builder.SequenceItem.CreateDerivedSequenceItem(typeof(AssignExpressionItemDefinition), "New", string.Empty, null, null);
+			step.ProposedPreviousItem = group;
+			List<object> offered = new List<object>();
+			foreach (object alternate in builder.Property.GetMergedReferenceAlternates(step, false, ReferenceDirection.In))
+				offered.Add(alternate);
+			Assert.Contains("@Before", offered);
+			Assert.DoesNotContain("@After", offered);
+		}
+
+		[Fact]
 		public void RenameFollowsReferencesAndRefusesTakenInvalidOrRedefinedNames()
 		{
 			SequenceGuiHelper helper = CreateHelper();

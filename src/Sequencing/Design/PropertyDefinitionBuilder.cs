@@ -440,8 +440,7 @@ namespace Agilent.TMFramework.Sequencing.Design
 					// Get the alias name for the item
 					string itemAliasName = "@" + itemDefinition.Name;
 
-					// Items with no arguments add nothing and also never trigger the stop on the
-					// parent item name below.
+					// Items with no arguments add nothing.
 					NamedValueList itemArguments = m_root.Builder.SequenceItem.GetArgumentList(itemDefinition);
 					if (itemArguments != null && itemArguments.Count > 0)
 					{
@@ -486,11 +485,11 @@ namespace Agilent.TMFramework.Sequencing.Design
 							if (referenceNames[itemAliasName] == null)
 								referenceNames[itemAliasName] = itemAliasName;
 						}
-
-						// Stop when we get to the parent item
-						if (itemName == itemDefinition.Name)
-							break;
 					}
+
+					// Stop when we get to the parent item
+					if (itemName == itemDefinition.Name)
+						break;
 				}
 
 				// Move to the next parent and check if we come across another item list containing this flow control.
