@@ -342,7 +342,7 @@ namespace Sequencing.Tests
 				host.Definition.Builder.Property.Add("R" + i, responses[i].FullName, null, Access.Public);
 				at = Insert(helper, "DirectIO", at);
 				Enter("DirectIOComboBox", "@D");
-				Enter("CommandTextBox", (i == 0) ? "MEAS {V} {V:F2}" : responses[i].IsArray ? "{V:F2},{V},7" : "{V:F2}");
+				Enter("CommandTextBox", (i == 0) ? "MEAS {V} {V:F2} \\{1\\}" : responses[i].IsArray ? "{V:F2},{V},7" : "{V:F2}");
 				Enter("SaveResponseCheckBox", true);
 				Enter("ResponseComboBox", "@R" + i);
 				Leave();
@@ -350,7 +350,7 @@ namespace Sequencing.Tests
 
 			Assert.Equal(string.Empty, Problems(host));
 			RunToCompletion(host);
-			Assert.Equal("MEAS 1.2345 1.23", Value(helper, "R0"));
+			Assert.Equal("MEAS 1.2345 1.23 {1}", Value(helper, "R0"));
 			Assert.Equal(1.23, Value(helper, "R1"));
 			Assert.Equal(1, Value(helper, "R2"));
 			Assert.Equal((byte)1, Value(helper, "R3"));

@@ -62,7 +62,7 @@ namespace Agilent.TMFramework.Sequencing
 				if (itemStart >= 0)
 				{
 					// This copies the text up to and including the opening brace.
-					standardFormat += enhancedFormat.Substring(startIndex, itemStart - startIndex + 1);
+					standardFormat += Unescape(enhancedFormat.Substring(startIndex, itemStart - startIndex + 1));
 					
 					int itemEnd = ElementEndIndex(enhancedFormat, itemStart);
 
@@ -87,7 +87,7 @@ namespace Agilent.TMFramework.Sequencing
 				}
 				else
 				{
-					standardFormat += enhancedFormat.Substring(startIndex);
+					standardFormat += Unescape(enhancedFormat.Substring(startIndex));
 					startIndex = enhancedFormat.Length;
 				}
 
@@ -121,8 +121,8 @@ namespace Agilent.TMFramework.Sequencing
 				{
 					return iStart;
 				}
-				// A brace preceded by a backslash is skipped as escaped. The backslash itself
-				// stays in the output.
+				// A brace preceded by a backslash is skipped as escaped; Unescape doubles it in
+				// the output.
 				if (iStart > 0 && formatString[iStart - 1] == s_escapeChar)
 				{
 					iStart++;
@@ -134,6 +134,12 @@ namespace Agilent.TMFramework.Sequencing
 			}
 
 			return -1;
+		}
+
+		// An escaped brace becomes the doubled brace that String.Format reads as one brace.
+		private static string Unescape(string text)
+		{
+			return text.Replace(s_escapeChar + s_startBrace, "{{").Replace(s_escapeChar + s_endBrace, "}}");
 		}
 
 		private static int ElementEndIndex(string formatString, int itemStartIndex)
