@@ -3,22 +3,16 @@ using System;
 namespace Agilent.TMFramework.Sequencing.Design
 {
 	/// <summary>
-	/// Event delegate type used to signal a definition change event.
-	/// </summary>
-	public delegate void DefinitionChangeEventHandler(object sender, DefinitionChangeEventArgs data);
-
-	/// <summary>
 	/// Event arguments for definition change event.
 	/// </summary>
-	[Serializable]
-	public class DefinitionChangeEventArgs: EventArgs
+	public partial class DefinitionChangeEventArgs: EventArgs
 	{
 		/// <summary>
 		/// All three values are set only in the constructor, so handlers see the change as it was
 		/// when the event was raised.
 		/// </summary>
 		private ChangeCode m_change;
-		private Def m_def;
+		private Definition m_def;
 		/// <summary>
 		/// The property name is stored as given, and the constructor accepts null.
 		/// </summary>
@@ -35,7 +29,7 @@ namespace Agilent.TMFramework.Sequencing.Design
 		/// <summary>
 		/// The definition that has changed.
 		/// </summary>
-		public Def Definition
+		public Definition Definition
 		{
 			get { return m_def; }
 		}
@@ -53,7 +47,7 @@ namespace Agilent.TMFramework.Sequencing.Design
 		/// <summary>
 		/// Create with specified change code, definition, and property name.
 		/// </summary>
-		public DefinitionChangeEventArgs(ChangeCode change, Def def, string propertyName)
+		public DefinitionChangeEventArgs(ChangeCode change, Definition def, string propertyName)
 		{			
 			m_change = change;
 			m_def = def;

@@ -11,7 +11,7 @@ namespace Agilent.TMFramework.Sequencing.Design
     /// <see cref="EventArgs"/> subclass to support <see cref="Editor.DefinitionChanged"/> event.
     /// </summary>
     [Serializable]
-    public class DefinitionChangeEventArgs : EventArgs
+    public partial class DefinitionChangeEventArgs : EventArgs
     {
         /// <summary>
         /// Constructor

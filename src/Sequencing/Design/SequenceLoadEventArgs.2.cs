@@ -4,15 +4,10 @@ using System.Text;
 namespace Agilent.TMFramework.Sequencing.Design
 {
 	/// <summary>
-	/// Event delegate type for signaling a SequenceLoadEvent.
-	/// </summary>
-	public delegate void SequenceLoadEventHandler(object sender, SequenceLoadEventArgs data);
-
-	/// <summary>
 	/// Event arguments for sequence load events.
 	/// </summary>
 	[Serializable]
-	public class SequenceLoadEventArgs: EventArgs
+	public partial class SequenceLoadEventArgs: EventArgs
 	{
 		private string m_name;
 		private bool m_isSequential;

@@ -5,7 +5,7 @@ namespace Agilent.TMFramework.Sequencing.Design
 	/// <summary>
 	/// Event data with the name of a sequence and whether it was loaded.
 	/// </summary>
-	public class SequenceLoadEventArgs : EventArgs
+	public partial class SequenceLoadEventArgs : EventArgs
 	{
 		private bool m_loaded;
 		private string m_sequenceName = string.Empty;
