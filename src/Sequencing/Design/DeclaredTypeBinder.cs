@@ -23,9 +23,12 @@ namespace Agilent.TMFramework.Sequencing.Design
 
 		private void Add(Type type)
 		{
-			if (type == null || m_types.ContainsKey(type.FullName ?? type.Name))
+			if (type == null)
 				return;
-			m_types[type.FullName ?? type.Name] = type;
+			string name = type.FullName ?? type.Name;
+			if (m_types.ContainsKey(name))
+				return;
+			m_types[name] = type;
 
 			Add(type.GetElementType());
 			if (type.IsGenericType)
